@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PhysicsSphere : PhysicsWing
+{
+	public PhysicsSphere()
+	{
+	}
+}
