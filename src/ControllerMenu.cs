@@ -3,6 +3,7 @@ using UnityEngine.UI;
 
 public delegate void create(UIMenu uim);
 public delegate void update(UIMenu uim);
+public delegate void destroy(UIMenu uim);
 
 public class ControllerMenu : MonoBehaviour
 {

@@ -62,7 +62,6 @@ public class Joystick : MonoBehaviour
     private Controller ctl;
     private Context ctx;
     private float one1 = 1;
-    private AutoPilot ap;
 
     public int xChannel = 1; // joystick x channel 1=aileron 4=rudder 5=yaw 
     public int yChannel = 2; // joystick y channel 2=elevator 3=throttle

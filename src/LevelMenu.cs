@@ -101,16 +101,16 @@ public class LevelMenu : MonoBehaviour
 		}
 
 		mn = new UIMenu[menuNum];
-		mn[0] = new UIMenu(1, new UIMenu.create(recButton), new UIMenu.update(updateRecButton), null);
-		mn[1] = new UIMenu(1, new UIMenu.create(showMenu), null, null);
-		mn[2] = new UIMenu(1, new UIMenu.create(mainMenu), new UIMenu.update(mainMenuUpdate), null);
-		mn[3] = new UIMenu(1, new UIMenu.create(speedTextMenu), new UIMenu.update(speedTextMenuUpdate), null);
-		mn[5] = new UIMenu(1, new UIMenu.create(apPlaneMenu), new UIMenu.update(apPlaneMenuUpdate), null);
-		mn[6] = new UIMenu(1, new UIMenu.create(apHeliMenu), new UIMenu.update(apHeliMenuUpdate), null);
-		mn[7] = new UIMenu(1, new UIMenu.create(afterCrashMenu), null, null);
-		mn[8] = new UIMenu(1, new UIMenu.create(boatBallMenu), null, null);
-		mn[9] = new UIMenu(1, new UIMenu.create(boatMazeMenu), null, null);
-		mn[10] = new UIMenu(1, new UIMenu.create(CtlHelpPanel), null, null);
+		mn[0] = new UIMenu(1, new create(recButton), new update(updateRecButton), null);
+		mn[1] = new UIMenu(1, new create(showMenu), null, null);
+		mn[2] = new UIMenu(1, new create(mainMenu), new update(mainMenuUpdate), null);
+		mn[3] = new UIMenu(1, new create(speedTextMenu), new update(speedTextMenuUpdate), null);
+		mn[5] = new UIMenu(1, new create(apPlaneMenu), new update(apPlaneMenuUpdate), null);
+		mn[6] = new UIMenu(1, new create(apHeliMenu), new update(apHeliMenuUpdate), null);
+		mn[7] = new UIMenu(1, new create(afterCrashMenu), null, null);
+		mn[8] = new UIMenu(1, new create(boatBallMenu), null, null);
+		mn[9] = new UIMenu(1, new create(boatMazeMenu), null, null);
+		mn[10] = new UIMenu(1, new create(CtlHelpPanel), null, null);
 
 		mainMenuFlag = 1;
 		speedTextFlag = 1;
@@ -654,7 +654,7 @@ public class LevelMenu : MonoBehaviour
 		{
 			if (ctx.camMode != 4)
 			{
-				uim.goList.Add(ui.CreateButton(0.43f, 0.86f, 0.14f, 0.14f, "cam", "", new UIStyle("ButtonTransp0"), delegate ()
+				uim.goList.Add(ui.CreateButton(0.43f, 0.86f, 0.14f, 0.14f, "cam", "", new UIStyle("ButtonTransp0", null, null), delegate ()
 				{
 					if (ctx.showCloseCam)
 					{
@@ -1310,7 +1310,7 @@ public class LevelMenu : MonoBehaviour
 	{
 		string s;
 		s = "Rec";
-		UIStyle uis = new UIStyle("RecordButton");
+		UIStyle uis = new UIStyle("RecordButton", null, null);
 		uim.goList.Add(ui.CreateButton(uim.getHRect(1, 1), "Record", s, uis, delegate ()
 		{
 			UnityEngine.Debug.Log("Record p[ressed -------------------");

@@ -11,7 +11,6 @@ public class MainMenu : MonoBehaviour
     UIMenu[] mn = null;
     Vector3 pos = new Vector3();
 	bool exitFlag = false;
-    UIManager uiManager = null;
 
     public MainMenu()
     {

@@ -132,7 +132,6 @@ public class PhysicsWing : PhysicsPart
   public float variableLiftCoef = 1;
   float variableDragCoef = 1;
   Vector3 thrustVect;
-  GroundSensor gs;
   bool isWheel = false;
   bool isAxis = false;
   public bool isDummy = false;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using pi;
 using UnityEngine;
 using UnityEngine.UI;
 
