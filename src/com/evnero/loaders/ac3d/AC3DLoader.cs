@@ -491,7 +491,7 @@ namespace com.evnero.loaders.ac3d
 
             material = flags & 0xf;
             fill = ((flags >> 5) & 1) == 1;
-            isLine = ((flags >> 4) & 1) == 1;
+            isLine = material != 0; // the low four bits are the type: 0 polygon, 1 closed line, 2 line; 0x10 is shading
 
             data = reader.ReadLine();
             tokens = new StringTokenizer(data, " ");

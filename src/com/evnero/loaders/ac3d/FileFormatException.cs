@@ -1,0 +1,11 @@
+namespace com.evnero.loaders.ac3d
+{
+	using System;
+
+	public class FileFormatException : Exception
+	{
+		public FileFormatException(string message) : base(message)
+		{
+		}
+	}
+}

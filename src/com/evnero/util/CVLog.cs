@@ -1,0 +1,12 @@
+namespace com.evnero.util
+{
+	using Debug = UnityEngine.Debug;
+
+	public class CVLog
+	{
+		public static void log(string text)
+		{
+			Debug.Log(text);
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+using com.evnero.loaders.ac3d;
+using UnityEngine;
+using Xunit;
+
+public class AC3DLoaderTests
+{
+    static string Data(string name, [CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "data", name);
+
+    [Fact]
+    public void AnAc3dFileBecomesNamedPlacedMeshObjects()
+    {
+        GameObject root = new AC3DLoader().load(Data("heli.ac")).createGameObject();
+
+        Assert.Equal("heli", root.name);
+        Transform body = root.transform.Find("body");
+        Transform rotor = body.Find("rotor");
+        Assert.Equal(1, root.transform.childCount);
+        // the file is right-handed; the engine is left-handed, so z turns round
+        Assert.Equal(new Vector3(1, 2, -3), body.localPosition);
+        Assert.Equal(new Vector3(0, 0.5f, 0), rotor.localPosition);
+        Mesh mesh = body.GetComponent<MeshFilter>().sharedMesh;
+        // six shaded quads as twelve triangles; the line is left out
+        Assert.Equal(36, mesh.triangles.Length);
+        Assert.Equal(new Vector3(2, 1, 4), mesh.bounds.size);
+        Assert.Equal(3, rotor.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+        Assert.Equal(new Color(1, 0, 0, 0), body.GetComponent<MeshRenderer>().sharedMaterial.color);
+        Object.Destroy(root);
+    }
+
+    [Fact]
+    public void AFileThatIsNotAc3dLoadsNoModel()
+    {
+        string path = Path.GetTempFileName();
+        File.WriteAllText(path, "solid cube\nendsolid cube\n");
+        Assert.Null(new AC3DLoader().load(path));
+        File.Delete(path);
+    }
+}
