@@ -106,25 +106,25 @@ public class CarControl : MonoBehaviour
 
 
             float fv=0;
-            fv=pr.getParamNum(0,"steerAngle",0);
+            fv=pr.getParamNum("steerAngle",0);
             if(fv>GameItem.P_ERR) steerAngle=fv;
-            fv=pr.getParamNum(0,"extraSteerAngle",0);
+            fv=pr.getParamNum("extraSteerAngle",0);
             if(fv>GameItem.P_ERR) extraSteerAngle=fv;
-            fv=pr.getParamNum(0,"maxTork",0);
+            fv=pr.getParamNum("maxTork",0);
             if(fv>GameItem.P_ERR) maxTork=fv;
-            fv=pr.getParamNum(0,"maxSpeed",0);
+            fv=pr.getParamNum("maxSpeed",0);
             if(fv>GameItem.P_ERR) maxSpeed=fv;
-            fv=pr.getParamNum(0,"deltaSpeed",0);
+            fv=pr.getParamNum("deltaSpeed",0);
             if(fv>GameItem.P_ERR) deltaSpeed=fv;
-            fv=pr.getParamNum(0,"steerDiff",0);
+            fv=pr.getParamNum("steerDiff",0);
             if(fv>GameItem.P_ERR) steerDiff=fv;
-            fv=pr.getParamNum(0,"fRollBarForce",0);
+            fv=pr.getParamNum("fRollBarForce",0);
             if(fv>GameItem.P_ERR) fRollBarForce=fv;
-            fv=pr.getParamNum(0,"bRollBarForce",0);
+            fv=pr.getParamNum("bRollBarForce",0);
             if(fv>GameItem.P_ERR) bRollBarForce=fv;
-            fv=pr.getParamNum(0,"fDrive",0);
+            fv=pr.getParamNum("fDrive",0);
             if(fv>GameItem.P_ERR) fDrive=fv;
-            fv=pr.getParamNum(0,"bDrive",0);
+            fv=pr.getParamNum("bDrive",0);
             if(fv>GameItem.P_ERR) bDrive=fv;
             maxTork=maxTork*100/physicsFPS;
             fRollBarForce=fRollBarForce*100/physicsFPS;

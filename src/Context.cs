@@ -714,6 +714,7 @@ public class Context : MonoBehaviour
             if (debugFlag == true)
                 Debug.Log("Purchase Menu: preparing to purchase product: " + prodId);
 
+            purchaseProductId = prodId;
             GoogleIAB.purchaseProduct(prodId);
             Debug.Log("purchase item " + prodId);
         }
@@ -2456,7 +2457,7 @@ public class Context : MonoBehaviour
         Vector3 v = new Vector3(4f, 0f, -1f);
 
         GameObject go = (GameObject) Instantiate(bundle.mainAsset, v, q);
-        go.AddComponent<HeliController>();
+        go.AddComponent<ModelContext>();
         go.AddComponent<Shadow>();
         go.name = "ModelObject";
         go.gameObject.GetComponent<AudioSource>().mute = true;
@@ -3051,7 +3052,7 @@ public class Context : MonoBehaviour
 
             gi.loadParams();
 
-            getSecondParamLines(0, gi);
+            gi.paramLines1 = getSecondParamLines(0, gi);
             
             gi.intObjBase = (GameObject)Resources.Load(name + "ObjectsBase");
 

@@ -222,7 +222,7 @@ public class ControllerMenu : MonoBehaviour
 	}
 		
 	private void stage3(UIMenu uim) {
-		uim.goList.Add(ui.CreateText (0.30f, 0.6f, 0.4f, 0.2f, null, "4. Hold RIGHT stick full RIGHT"));
+		uim.goList.Add(ui.CreateText (0.30f, 0.6f, 0.4f, 0.2f, null, "2. Hold LEFT stick full RIGHT"));
 		
 		uim.goList.Add(ui.CreateButton(0.01f, 0.01f, 0.1f, 0.1f, "cancel", "Cancel", delegate {
 			if (ctx.winFlag > 0.0f) {
@@ -254,7 +254,7 @@ public class ControllerMenu : MonoBehaviour
 	}
 		
 	private void stage4(UIMenu uim) {
-		uim.goList.Add(ui.CreateText (0.30f, 0.6f, 0.4f, 0.2f, null, "4. Hold RIGHT stick full FORWARD"));
+		uim.goList.Add(ui.CreateText (0.30f, 0.6f, 0.4f, 0.2f, null, "3. Hold RIGHT stick full FORWARD"));
 		
 		uim.goList.Add(ui.CreateButton(0.01f, 0.01f, 0.1f, 0.1f, "cancel", "Cancel", delegate {
 			if (ctx.winFlag > 0.0f) {

@@ -1587,6 +1587,8 @@ public class MainMenu : MonoBehaviour
         uim.goList.Add(ui.CreateButton(0.64F, 0.8F, 0.2F, 0.1F, null, "Select", () =>
         {
             ctx.curWind = ctx.selWind;
+            ctx.windDir = dir;
+            ctx.windCoef = strength / 100f;
             ctx.loadWind(ctx.curWind);
             menuState = Context.LEVEL_MENU;
         }));

@@ -290,7 +290,7 @@ public class ModelContext : MonoBehaviour {
     
 // cars below
 
-    WheelData LFWheel, LBWheel, RFWheel, RBWheel;
+    WheelDataNew LFWheel, LBWheel, RFWheel, RBWheel;
     float steerAngle = 45;
     float extraSteerAngle = 10;
     float maxTork = 100;
@@ -336,10 +336,10 @@ public class ModelContext : MonoBehaviour {
           LBwheelName = model1;
       if(RBwheelName==null)
           RBwheelName = model1;
-      LFWheel = new WheelData("LFWheel", LFwheelName, myGA);
-      RFWheel = new WheelData("RFWheel", RFwheelName, myGA);
-      LBWheel = new WheelData("LBWheel", LBwheelName, myGA);
-      RBWheel = new WheelData("RBWheel", RBwheelName, myGA);
+      LFWheel = new WheelDataNew("LFWheel", LFwheelName, myGA);
+      RFWheel = new WheelDataNew("RFWheel", RFwheelName, myGA);
+      LBWheel = new WheelDataNew("LBWheel", LBwheelName, myGA);
+      RBWheel = new WheelDataNew("RBWheel", RBwheelName, myGA);
       // Each init is checked in turn, so the code of the last failing wheel is kept; any negative
       // value stops carFixedUpdate from then on.
       carComplete = 1;
@@ -524,7 +524,7 @@ public class ModelContext : MonoBehaviour {
    /// difference between the sides times AntiRoll is pushed down on the left and up on the right
    /// for a positive value. Example: travelL 0.6, travelR 0.2 and AntiRoll 12.5 give a force of 5.
    /// </summary>
-   private void antiRollBar(WheelData WheelL, WheelData WheelR, float AntiRoll) {
+   private void antiRollBar(WheelDataNew WheelL, WheelDataNew WheelR, float AntiRoll) {
 
       float travelL = 1.0f;
       float travelR = 1.0f;

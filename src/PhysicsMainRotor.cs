@@ -251,7 +251,7 @@ public class PhysicsMainRotor : PhysicsTailRotor {
 	/// <summary>
 	/// With no cyclic input this returns t unchanged; at most it returns t*(1+0.5*cyclicDragCoef).
 	/// </summary>
-	public float adjustPropTorque(float t) {
+	public override float adjustPropTorque(float t) {
 		return t*(1.0f+cyclicDragForce);
 	}
 

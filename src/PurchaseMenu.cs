@@ -703,7 +703,7 @@ using System;
 
 
                 // Texts are written only after every override above has run.
-                uim.setTText(statusName, statusText);
+                uim.setTText(statusName, statusText + " " + price);
                 uim.setBText(buyBtName, buyBtText);
 
 

@@ -91,7 +91,7 @@ public class UIMenu {
 	public void setTText(string tname, string btext) {
 		foreach (GameObject go in goList) {
 			if (go.name == tname) {
-				Text t = go.GetComponentInChildren<Text> ();
+				Text t = go.GetComponentInChildren<Text> (true);
 				t.text = btext;
 			}
 		}

@@ -34,6 +34,7 @@ public class WheelDataNew
     float wrot;
     float travel;
     float tork;
+    GameItem gi;
 
 
     public WheelDataNew(bool leftSide, string nm, string pn, ModelControl mctx, ParamsRecord pr, float mass)
@@ -44,6 +45,47 @@ public class WheelDataNew
         this.pr = pr;
         this.leftSide = leftSide;
         modelMass = mass;
+    }
+
+    // ModelContext's wheel: a model run from its prefab, with its params in a GameItem
+    public WheelDataNew(string nm, string pn, GameItem gi)
+    {
+        this.name = nm;
+        this.pname = pn;
+        this.gi = gi;
+        float par = gi.getParamNum("mass", 0);
+        if (par > GameItem.P_ERR)
+        {
+            modelMass = par;
+        }
+    }
+
+    Transform getBody()
+    {
+        if (mctx == null)
+        {
+            return Context.getContext().modelObject.transform;
+        }
+        return mctx.model.transform.Find("body");
+    }
+
+    Transform findTransform(string n, Transform t)
+    {
+        if (mctx == null)
+        {
+            GameObject go = GameObject.Find(n);
+            return go == null ? null : go.transform;
+        }
+        return mctx.findTransform(n, t);
+    }
+
+    float getParamNum(string key, int ind)
+    {
+        if (pr == null)
+        {
+            return gi.getParamNum(key, ind);
+        }
+        return pr.getParamNum(key, ind);
     }
 
     public GameObject getWheel()
@@ -58,14 +100,14 @@ public class WheelDataNew
 
     public float init()
     {
-        Transform t = mctx.model.transform.Find("body");
+        Transform t = getBody();
         if (t == null)
         {
             Debug.Log("============= transform t is null for " + mctx.model.transform.name + " Colliders");
             return -14;
         }
         Transform t1;
-        t1 = mctx.findTransform(name, t);
+        t1 = findTransform(name, t);
         if (t1 == null)
         {
             Debug.Log("============= transform t1 is null " + t.name + " " + name);
@@ -73,8 +115,8 @@ public class WheelDataNew
         }
         Transform t2t;
         string tn2 = name + "-col";
-        t = mctx.model.transform.Find("body");
-        t2t = mctx.findTransform(tn2, t);
+        t = getBody();
+        t2t = findTransform(tn2, t);
         if (t2t == null)
         {
             Debug.Log("============= transform t1 is null " + t.name + " name=" + tn2);
@@ -92,8 +134,8 @@ public class WheelDataNew
 
         Transform t3t;
         string tn3 = name + "-sph";
-        t = mctx.model.transform.Find("body");
-        t3t = mctx.findTransform(tn3, t);
+        t = getBody();
+        t3t = findTransform(tn3, t);
         if (t3t == null)
         {
             Debug.Log("============= transform t1 is null " + t.name + " name=" + tn3);
@@ -123,7 +165,7 @@ public class WheelDataNew
         uw.visualWheel = wheel.transform;
         float par;
         uw.mass = 0.01f;
-        par = pr.getParamNum(pname + ".wc.mass", 0);
+        par = getParamNum(pname + ".wc.mass", 0);
         if (par > GameItem.P_ERR)
         {
             uw.mass = par;
@@ -133,7 +175,7 @@ public class WheelDataNew
 
         uw.suspensionTravel = 0.2f * wheelRadius;
 
-        par = pr.getParamNum(pname + ".wc.suspensionDistance", 0);
+        par = getParamNum(pname + ".wc.suspensionDistance", 0);
         if (par > GameItem.P_ERR)
         {
             uw.suspensionTravel = par;
@@ -146,7 +188,7 @@ public class WheelDataNew
 
         //
         uw.springRate = modelMass * 10 * 4;
-        par = pr.getParamNum(pname + ".wc.spring", 0);
+        par = getParamNum(pname + ".wc.spring", 0);
         if (par > GameItem.P_ERR)
         {
             uw.springRate = par;
@@ -154,13 +196,13 @@ public class WheelDataNew
         wheelSpring = uw.springRate;
         //
         uw.springPreload = 0;
-        par = pr.getParamNum(pname + ".wc.targetPosition", 0);
+        par = getParamNum(pname + ".wc.targetPosition", 0);
         if (par > GameItem.P_ERR)
         {
             uw.springPreload = par;
         }
         uw.damping = modelMass * 4;
-        par = pr.getParamNum(pname + ".wc.damper", 0);
+        par = getParamNum(pname + ".wc.damper", 0);
         if (par > GameItem.P_ERR)
         {
             uw.damping = par;
@@ -172,12 +214,12 @@ public class WheelDataNew
 
         uw.forwardFrictionCoef = 1.0f;
         uw.forwardSlipCoef = 1.0f;
-        par = pr.getParamNum(pname + ".wc.ffc", 0);
+        par = getParamNum(pname + ".wc.ffc", 0);
         if (par > GameItem.P_ERR)
         {
             uw.forwardFrictionCoef = par;
         }
-        par = pr.getParamNum(pname + ".wc.ffc", 1);
+        par = getParamNum(pname + ".wc.ffc", 1);
         if (par > GameItem.P_ERR)
         {
             uw.forwardSlipCoef = par;
@@ -186,19 +228,19 @@ public class WheelDataNew
         fsc = uw.forwardSlipCoef;
         uw.sidewayFrictionCoef = 1.0f;
         uw.sidewaySlipCoef = 1.0f;
-        par = pr.getParamNum(pname + ".wc.sfc", 0);
+        par = getParamNum(pname + ".wc.sfc", 0);
         if (par > GameItem.P_ERR)
         {
             uw.sidewayFrictionCoef = par;
         }
-        par = pr.getParamNum(pname + ".wc.sfc", 1);
+        par = getParamNum(pname + ".wc.sfc", 1);
         if (par > GameItem.P_ERR)
         {
             uw.sidewaySlipCoef = par;
         }
         sfc = uw.sidewayFrictionCoef;
         ssc = uw.sidewaySlipCoef;
-        par = pr.getParamNum(pname + ".wc.restCoef", 0);
+        par = getParamNum(pname + ".wc.restCoef", 0);
         if (par > GameItem.P_ERR)
         {
             restCoef = par;
@@ -206,12 +248,12 @@ public class WheelDataNew
 
         if (wheel != null)
         {
-            par = pr.getParamNum("wheelTravelCoef", 4);
+            par = getParamNum("wheelTravelCoef", 4);
             if (par > GameItem.P_ERR)
             {
                 wheelTravelCoef = par;
             }
-            par = pr.getParamNum("wheelRotationCoef", 4);
+            par = getParamNum("wheelRotationCoef", 4);
             if (par > GameItem.P_ERR)
             {
                 wheelRotationCoef = par;
@@ -243,7 +285,7 @@ public class WheelDataNew
         {
             return;
         }
-        if (uw == null)
+        if (uw == null || mctx == null)
         {
             return;
         }
@@ -274,7 +316,7 @@ public class WheelDataNew
     {
         if (uw == null) return;
         float idlea = 0.25f;
-        if (mctx.transCarEngine == 0)
+        if (mctx != null && mctx.transCarEngine == 0)
         {
             idlea = 0.25f;
             uw.axisTorque = 0;

@@ -300,7 +300,8 @@ namespace UnityEngine
     /// <code>name | Component Component{field=value;field=value} | pos=x,y,z rot=x,y,z scale=x,y,z layer=n tag=t active=false</code>
     /// Component names are class names; a field's value is a number, true/false, x,y[,z[,w]], an enum's name,
     /// @path (an object of the prefab by its path of names below the root; @path:Type for its component),
-    /// res:path (a resource), or text. A value of several elements for an array field is split by spaces.
+    /// res:path (a resource), or text; a Mesh's value x,y,z is a box mesh of that size (placeholder art). A value
+    /// of several elements for an array field is split by spaces.
     /// Lines starting with # are comments.
     /// </summary>
     public static class Prefab
@@ -411,6 +412,13 @@ namespace UnityEngine
             if (t == typeof(int)) return int.Parse(v, inv);
             if (t == typeof(bool)) return v == "1" || v.Equals("true", StringComparison.OrdinalIgnoreCase);
             if (t.IsEnum) return Enum.Parse(t, v, true);
+            if (t == typeof(Mesh))
+            {
+                Vector3 size = (Vector3)Parse(typeof(Vector3), v, root);
+                Mesh box = Mesh.Primitive(PrimitiveType.Cube);
+                box.vertices = box.vertices.Select(p => Vector3.Scale(p, size)).ToArray();
+                return box;
+            }
             float[] n = t.IsValueType ? v.Split(',').Select(x => float.Parse(x, inv)).ToArray() : null;
             if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
             if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);

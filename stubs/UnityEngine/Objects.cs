@@ -161,6 +161,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(t, true);
             c.go = this;
             components.Add(c);
+            if (c is Collider col) col.FitToMesh();
             if (c is UIGraphicMarker && !(transform is RectTransform)) AddComponent(typeof(RectTransform));
             if (inScene) EngineHost.ComponentAdded(c);
             return c;

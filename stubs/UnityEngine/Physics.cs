@@ -1,7 +1,8 @@
 // Stand-in for the game engine's physics (UnityEngine), plain: Rigidbody integrates forces and torques at the
 // fixed step (gravity, mass, centre of mass, inertia, drag, angular drag, kinematic); a body's colliders stop on
 // the scene's static colliders (boxes, spheres, meshes) with impulses and friction, and the contact reaches
-// OnCollisionEnter/Stay/Exit; Physics.Raycast tests the scene's colliders.
+// OnCollisionEnter/Stay/Exit; Physics.Raycast tests the scene's colliders. A box or sphere collider added to an
+// object with a mesh fits the mesh's bounds, as the engine does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -155,6 +156,12 @@ namespace UnityEngine
         public bool enabled = true, isTrigger;
         public PhysicMaterial material, sharedMaterial;
         public float contactOffset = 0.01f;
+        internal void FitToMesh()
+        {
+            Mesh m = GetComponent<MeshFilter>()?.sharedMesh;
+            if (m != null && m.vertexCount > 0) FitTo(m.bounds);
+        }
+        internal virtual void FitTo(Bounds b) { }
         public Rigidbody attachedRigidbody
         {
             get
@@ -191,6 +198,7 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 center, size = Vector3.one;
+        internal override void FitTo(Bounds b) { center = b.center; size = b.size; }
         internal override Vector3 LocalCenter => center;
         internal override IEnumerable<Vector3> LocalHullPoints()
         {
@@ -240,6 +248,7 @@ namespace UnityEngine
     {
         public Vector3 center;
         public float radius = 0.5f;
+        internal override void FitTo(Bounds b) { center = b.center; radius = Math.Max(b.extents.x, Math.Max(b.extents.y, b.extents.z)); }
         internal override Vector3 LocalCenter => center;
         internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
         internal override IEnumerable<Vector3> LocalHullPoints()
