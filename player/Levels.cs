@@ -87,19 +87,17 @@ public static class Levels
         Sticks();
         Light();
 
-        // the ground's top is the game's ground level, -1.7
+        // the scene's floor, under a field's own ground (its floor object, -1.7) and a lake's bottom (-4)
         GameObject grass = GameObject.CreatePrimitive(PrimitiveType.Plane);
         grass.name = "GrassFloor";
-        grass.transform.position = new Vector3(0, -1.7f, 0);
+        grass.transform.position = new Vector3(0, -4f, 0);
         grass.transform.localScale = new Vector3(100, 1, 100);
         grass.isStatic = true;
         GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
         cube.name = "FloorCube";
-        cube.transform.position = new Vector3(0, -2.2f, 0);
+        cube.transform.position = new Vector3(0, -4.5f, 0);
         cube.transform.localScale = new Vector3(1000, 1, 1000);
         cube.isStatic = true;
-        // seen, not felt: a field brings its floor object, a lake its water (its surface below the floor's top)
-        foreach (GameObject floor in new[] { grass, cube }) Object.Destroy(floor.GetComponent<Collider>());
     }
 
     // a touch stick on its half of the screen; channels: 1 aileron, 2 elevator, 3 throttle, 4 rudder (mode 2)

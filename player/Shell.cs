@@ -22,7 +22,7 @@ public class Shell
         "axis NAME V         set an input axis (-1..1), e.g. Throttle1NG 0.5\n" +
         "touch ID X Y        touch (or move) finger ID at screen pixel X,Y\n" +
         "release ID          lift finger ID\n" +
-        "screen              print the level, texts, buttons, sliders and fields on screen\n" +
+        "screen              print the level, texts, buttons, sliders, fields, pictures and cameras on screen\n" +
         "help                this list\n" +
         "quit                leave";
 
@@ -211,6 +211,10 @@ public class Shell
         foreach (GUIItem g in GUI.Drawn)
             if (g.text.Length > 0 || g.kind == "Slider")
                 sb.AppendLine("  gui " + g);
+        foreach (GUITexture t in UnityEngine.Object.FindObjectsOfType<GUITexture>().Where(t => t.isActiveAndEnabled))
+            sb.AppendLine("  picture [" + t.name + "] at " + t.pixelInset.center.x.ToString("0", CultureInfo.InvariantCulture) + "," + t.pixelInset.center.y.ToString("0", CultureInfo.InvariantCulture));
+        foreach (Camera c in Camera.allCameras)
+            sb.AppendLine("  camera [" + c.name + "] at " + c.transform.position + " looking " + c.transform.forward);
         return sb.ToString();
     }
 }

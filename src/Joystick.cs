@@ -268,6 +268,8 @@ public class Joystick : MonoBehaviour
             return;
         }
 
+        gui.enabled = ctx.showControlSticks == 1;
+
         if (ctx.ctl.isLocked()) {
             return;
         }

@@ -591,11 +591,11 @@ public class LevelMenu : MonoBehaviour
 						go.SetActive(false);
 				}
 				if (go.name == "bl4")
-					go.GetComponentInChildren<Text>().text = throttleLabel;
+					go.GetComponentInChildren<Text>(true).text = throttleLabel;
 				if (go.name == "bl5")
-					go.GetComponentInChildren<Text>().text = idleupLabel;
+					go.GetComponentInChildren<Text>(true).text = idleupLabel;
 				if (go.name == "bl6")
-					go.GetComponentInChildren<Text>().text = erer;
+					go.GetComponentInChildren<Text>(true).text = erer;
 
 			}
 			else
@@ -1073,6 +1073,8 @@ public class LevelMenu : MonoBehaviour
 		uim.goList.Add(ui.CreateText(uim.getHRect(2, 1), "Speed", ""));
 
 		uim.goList.Add(ui.CreateText(uim.getHRect(3, 1), "Height", ""));
+
+		uim.goList.Add(ui.CreateText(uim.getHRect(4, 1), "WSpeed", ""));
 	}
 
 

@@ -526,6 +526,10 @@ according to the chase mode and turned according to the view mode.
             if(floor != null)
                 floor.transform.localScale = new Vector3(floorScale1 * floorScale.x, 1, floorScale1 * floorScale.z);
         
+            // the close up view is shown as the player chose (chase mode turns it off below)
+            if (closeCam != null)
+                closeCam.GetComponent<Camera>().enabled = ctx.showCloseCam;
+
             // set camera position in chase mode
             if (chaseMode == 1)
             {

@@ -487,6 +487,7 @@ public class ModelControl : MonoBehaviour
 		}
 		if (ctx != null) {
 			ctx.updateModelUse(fdt, body);
+			ctx.groundDistance = getGroundDistance(body.position);
 		}
 	}
 
