@@ -1,6 +1,6 @@
 /*
  * A wheel on its suspension, as a component on the wheel's mount (a child of the model's body).
- * The wheel rolls along the mount's local X axis, its axle is the local Z axis, and it hangs down
+ * The wheel rolls along the mount's local Z axis, its axle is the local X axis, and it hangs down
  * the local -Y axis by up to suspensionTravel. Each fixed step a ray from the mount, radius plus
  * suspensionTravel long, finds the ground (the body's own colliders and triggers aside); the
  * spring (springRate per metre of compression, plus springPreload metres when fully extended) and
@@ -92,8 +92,8 @@ public class UniversalWheel : MonoBehaviour
             load = 0;
         }
 
-        Vector3 forward = Vector3.ProjectOnPlane(transform.right, hit.normal).normalized;
-        Vector3 side = Vector3.ProjectOnPlane(transform.forward, hit.normal).normalized;
+        Vector3 forward = Vector3.ProjectOnPlane(transform.forward, hit.normal).normalized;
+        Vector3 side = Vector3.ProjectOnPlane(transform.right, hit.normal).normalized;
         float vForward = Vector3.Dot(v, forward);
         float vSide = Vector3.Dot(v, side);
 
@@ -143,6 +143,6 @@ public class UniversalWheel : MonoBehaviour
         }
         spin = (spin + RPM * 6 * Time.fixedDeltaTime) % 360;
         visualWheel.position = transform.TransformPoint(visualPos) - transform.up * extension;
-        visualWheel.rotation = transform.rotation * Quaternion.Euler(0, 0, -spin) * visualRot;
+        visualWheel.rotation = transform.rotation * Quaternion.Euler(spin, 0, 0) * visualRot;
     }
 }

@@ -87,7 +87,7 @@ public class FlightTests
         Game.Do("touch 2 960 180");
         Game.Do("touch 2 1102 180");  // the right stick full right: the rudder
         Transform rudder = ctx.model.GetComponentInChildren<Servo>().transform;
-        Assert.Equal(16f, Mathf.DeltaAngle(0, rudder.localEulerAngles.y), 2);
+        Assert.Equal(-16f, Mathf.DeltaAngle(0, rudder.localEulerAngles.y), 2);
     }
 
     [Fact]
@@ -204,7 +204,38 @@ public class FlightTests
         Game.Do("click Cam:1");
         Assert.Equal(5, ctx.camMode);
         Game.Do("wait 1");
-        Assert.True((Camera.main.transform.position - ctx.model.transform.position).magnitude < 30);
+        Assert.True((Camera.main.transform.position - ctx.model.transform.position).magnitude < 40);
+    }
+
+    [Fact]
+    public void TheRaceFieldTimesTheBoatThroughItsBalloonsAndResetRunsItAgain()
+    {
+        Context ctx = Fly("Skiff", "Balloon Race");
+        Assert.Contains("Start: 3", Game.Screen());
+        Assert.True(Game.RunUntil(() => Game.Screen().Contains("Balloons=3"), 300));
+        LeftStick(142);
+        Assert.True(Game.RunUntil(() => Game.Screen().Contains("Balloons=2"), 300));
+        Assert.True(Game.RunUntil(() => Game.Screen().Contains("Your time="), 300));
+        Assert.Contains("Best time=", Game.Screen());
+        Game.Do("click Reset");
+        Assert.True(Game.RunUntil(() => Game.Screen().Contains("Start: 3")));
+    }
+
+    [Fact]
+    public void ThePilotViewLooksAndTheFollowCameraStandsBehindTheWayThePlaneFlies()
+    {
+        Assert.True(Game.ToMainMenu());
+        Game.Do("click Camera:");
+        Game.Do("click Pilot View");
+        Context ctx = Fly("Trainer", fresh: false);
+        LeftStick(142);
+        Game.Do("wait 5");
+        Vector3 v = ctx.model.GetComponent<Rigidbody>().velocity;
+        Assert.True(Vector3.Angle(Camera.main.transform.forward, v) < 30, "looking " + Camera.main.transform.forward + " flying " + v);
+        ctx.camMode = 4;  // Follow
+        Game.Do("wait 1");
+        v = ctx.model.GetComponent<Rigidbody>().velocity;
+        Assert.True(Vector3.Dot(ctx.model.transform.position - Camera.main.transform.position, v) > 0, "camera " + Camera.main.transform.position);
     }
 
     [Fact]

@@ -62,12 +62,13 @@ public class ModelTests
         Context ctx = Fly("com.rcsim.boat", "Lake");
         Vector3 start = ctx.model.transform.position;
         float heading = ctx.model.transform.eulerAngles.y;
-        // a boat steers on the stick that aileron has for planes (controlModeBoat 6)
+        Assert.DoesNotContain("AP:", Game.Screen());
+        // a boat steers on the stick that aileron has for planes (controlModeBoat 6); right turns it right
         Sticks(ctx, 300, 1, 1, 1);
         Vector3 moved = ctx.model.transform.position - start;
         Assert.True(new Vector2(moved.x, moved.z).magnitude > 3, "moved " + moved);
         Assert.InRange(ctx.model.transform.position.y, -2.3f, -1.7f);
-        Assert.True(Mathf.Abs(Mathf.DeltaAngle(heading, ctx.model.transform.eulerAngles.y)) > 10);
+        Assert.True(Mathf.DeltaAngle(heading, ctx.model.transform.eulerAngles.y) > 10);
     }
 
     [Fact]
@@ -76,8 +77,11 @@ public class ModelTests
         Context ctx = Fly("com.rcsim.car", "CarTrack");
         Vector3 start = ctx.model.transform.position;
         Sticks(ctx, 5, -1);
-        Sticks(ctx, 60, 1);
-        Assert.True((ctx.model.transform.position - start).magnitude > 1, "moved " + (ctx.model.transform.position - start));
+        Sticks(ctx, 300, 1);
+        // 5 s straight along the track, between its kerbs (x -6 and 6)
+        Assert.True(ctx.model.transform.position.z - start.z > 10, "moved " + (ctx.model.transform.position - start));
+        Assert.InRange(ctx.model.transform.position.x, -6f, 6f);
+        Assert.Equal(0f, ctx.crashFlag);
         float heading = ctx.model.transform.eulerAngles.y;
         Sticks(ctx, 40, 0.3f, 1, 1);
         Assert.True(Mathf.Abs(Mathf.DeltaAngle(heading, ctx.model.transform.eulerAngles.y)) > 20);
@@ -108,10 +112,14 @@ public class ModelTests
         Assert.Null(ctx.model.GetComponent<ModelControl>());
         Assert.NotNull(ctx.model.GetComponent<ModelContext>());
         Vector3 start = ctx.model.transform.position;
+        float heading = ctx.model.transform.eulerAngles.y;
+        Game.Do("touch 2 960 180");
+        Game.Do("touch 2 1102 180");  // the right stick full right: its rudder turns it right
         Sticks(ctx, 180, 1);
         Vector3 moved = ctx.model.transform.position - start;
         Assert.True(new Vector2(moved.x, moved.z).magnitude > 3, "moved " + moved);
         Assert.InRange(ctx.model.transform.position.y, -2.3f, -1.7f);
+        Assert.True(Mathf.DeltaAngle(heading, ctx.model.transform.eulerAngles.y) > 10, "heading " + ctx.model.transform.eulerAngles.y);
     }
 
     [Fact]

@@ -76,11 +76,11 @@ public class PartsTests
         Assert.Equal(0f, body.velocity.y, 2);
         uw.axisTorque = 0.5f;
         EngineHost.Frames(60);
-        Assert.True(body.velocity.x > 1);
+        Assert.True(body.velocity.z > 1);
         Assert.True(uw.RPM > 0);
         uw.axisTorque = 0;
         uw.axisBrake = 5;
         EngineHost.Frames(120);
-        Assert.Equal(0f, body.velocity.x, 1);
+        Assert.Equal(0f, body.velocity.z, 1);
     }
 }
