@@ -50,8 +50,8 @@ public class ModelControl : MonoBehaviour
 	public float s_shift, rpm, rpmSec, curThrot, propWaterCoef = 1, scaleWaterCoef = 1, liftCoef = 1, dragCoef = 1, inducedDragCoef = 1;
 	public float parkProp, parkDegree, verNumber, relativePropPitchDegree;
 	public Vector3 localAngularVelocity;
-	// the transmitter's channels (SimControl), 12 and 13 the throttle stick as the autopilots' climb
-	// command, cbaseCar+2 how far a car's wheels are out
+	// the transmitter's channels (SimControl), 12 the elevator stick as the plane autopilot's climb
+	// command, 13 the throttle stick as the heli's, cbaseCar+2 how far a car's wheels are out
 	public float[] sChan = new float[16];
 	public int cbaseCar = 8;
 	public float modelCrash, mainRotorCrash, propCrash, tailRotorCrash;
@@ -456,7 +456,7 @@ public class ModelControl : MonoBehaviour
 			}
 		}
 		sChan[(int)SimControl.AXIS_PITCH] = sChan[(int)SimControl.AXIS_THROTLE];
-		sChan[12] = sChan[(int)SimControl.AXIS_THROTLE];
+		sChan[12] = sChan[(int)SimControl.AXIS_ELEVATOR];
 		sChan[13] = sChan[(int)SimControl.AXIS_THROTLE];
 		if (ctx != null) {
 			sChan[(int)SimControl.AXIS_IDLEUP] = ctx.idleUp;

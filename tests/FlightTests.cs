@@ -236,6 +236,59 @@ public class FlightTests
         Game.Do("wait 1");
         v = ctx.model.GetComponent<Rigidbody>().velocity;
         Assert.True(Vector3.Dot(ctx.model.transform.position - Camera.main.transform.position, v) > 0, "camera " + Camera.main.transform.position);
+        // the right stick forward lowers the nose (on the model's -x)
+        float nose = -ctx.model.transform.right.y;
+        Game.Do("touch 2 960 180");
+        Game.Do("touch 2 960 322");
+        Game.Do("frames 60");
+        Assert.True(-ctx.model.transform.right.y < nose - 0.1f, "nose " + nose + " then " + -ctx.model.transform.right.y);
+    }
+
+    [Fact]
+    public void TheHelisAutoStopKeepsItsDriftFromGrowingOnceTheSticksAreLeft()
+    {
+        Context ctx = Fly("Heli");
+        Game.Do("click AP: Off");
+        Game.Do("click Beginner");
+        Game.Do("click Set On");
+        LeftStick(142);
+        Game.Do("frames 90");
+        Game.Do("release 1");
+        LeftStick(71);  // the throttle at mid
+        Rigidbody body = ctx.model.GetComponent<Rigidbody>();
+        Game.Do("frames 120");
+        float early = new Vector2(body.velocity.x, body.velocity.z).magnitude;
+        Game.Do("frames 300");
+        float late = new Vector2(body.velocity.x, body.velocity.z).magnitude;
+        Assert.True(late <= early * 1.1f, "drift " + early + " then " + late);
+    }
+
+    [Fact]
+    public void ThePlanesAutoElevatorClimbsOnTheElevatorStickAndHoldsTheHeightThatTheHudShows()
+    {
+        Assert.True(Game.ToMainMenu());
+        Game.Do("click Camera:");
+        Game.Do("click Pilot View");
+        Context ctx = Fly("Trainer", fresh: false);
+        Game.Do("click AP: Off");
+        Game.Do("slider slider1 0");  // Auto Ailerons 0, Auto Elevator 100
+        Game.Do("slider slider2 1");
+        Game.Do("click Set On");
+        LeftStick(142);
+        Game.Do("frames 180");
+        Game.Do("touch 2 960 180");
+        Game.Do("touch 2 960 38");  // the right stick back: climb
+        Game.Do("frames 120");
+        Game.Do("release 2");
+        Game.Do("frames 180");
+        float[] heights = new float[5];  // over the ground, whose top is at -1.7
+        for (int i = 0; i < heights.Length; i++)
+        {
+            Game.Do("frames 60");
+            heights[i] = ctx.model.transform.position.y + 1.7f;
+        }
+        Assert.True(heights.Min() > 3 && heights.Max() - heights.Min() < 3, "heights " + string.Join(" ", heights));
+        Assert.Equal(heights[4], ctx.groundDistance, 0.2f);
     }
 
     [Fact]
