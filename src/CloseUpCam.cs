@@ -30,7 +30,7 @@ public class CloseUpCam : MonoBehaviour {
 		GetComponent<Camera>().farClipPlane = 1000;
 		if ((ctx.mobj != null) && (ctx.camMode != 4))
 		{
-			Vector3 opos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+			Vector3 opos = ctx.mobj.transform.position;
 			float olen = opos.magnitude;
 			if (olen < 40)
 			{
@@ -42,7 +42,7 @@ public class CloseUpCam : MonoBehaviour {
 			GetComponent<Camera>().nearClipPlane = 1;
 			GetComponent<Camera>().farClipPlane = 1000;
 		}
-		mpos=ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+		mpos=ctx.mobj.transform.position;
 		float len1=mpos.magnitude;
 		if (len1<0.1f) len1=0.1f;
 		if (len1>0)

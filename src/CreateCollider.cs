@@ -148,9 +148,10 @@ public class CreateCollider{
 X=-X;
 Y=-Y;
 Z=-Z;
-        X = Y1; //ここ入替えてないと変な形になる
-        Y = X1;
-        Z = Z1;
+        Vector3 wkX = X;
+        X = Y; //ここ入替えてないと変な形になる
+        Y = wkX;
+        Z = -Z; // the swap turns the frame over; Z turns with it
         X1 = O;
         X2 = O + X;
         Y1 = O;
@@ -179,7 +180,7 @@ Z=-Z;
         pos.m33 = 1;
         v3 = pos.GetColumn(3);
         Quaternion q;
-        q=QuaternionFromMatrix(pos);
+        q=Quaternion.LookRotation(pos.GetColumn(2),pos.GetColumn(1)); // QuaternionFromMatrix loses the half turns
         Matrix4x4 invIM=pos.inverse;
 
         Vector3[] _vertices = m.vertices;//BAD実装ﾘｽﾄ
@@ -203,8 +204,8 @@ Z=-Z;
 
 
 
-        t.localPosition=pos.MultiplyPoint(new Vector3(0.0f,0.0f,0.0f));
-        t.localRotation=q;
+        t.localPosition=t.localPosition+t.localRotation*pos.MultiplyPoint(new Vector3(0.0f,0.0f,0.0f));
+        t.localRotation=t.localRotation*q;
 
         return 0;
     }
@@ -326,7 +327,7 @@ Z=-Z;
         pos.m33 = 1;
         v3 = pos.GetColumn(3);
         Quaternion q;
-        q=QuaternionFromMatrix(pos);
+        q=Quaternion.LookRotation(pos.GetColumn(2),pos.GetColumn(1)); // QuaternionFromMatrix loses the half turns
 
         Matrix4x4 invIM=pos.inverse;
         Vector3[] _vertices = m.vertices;//BAD実装ﾘｽﾄ
@@ -357,8 +358,8 @@ Z=-Z;
           if(v3.z<=0) v3.z=0.001f;
           im.size=v3;
 
-          t.localPosition=pos.MultiplyPoint(new Vector3(0.0f,0.0f,0.0f));
-          t.localRotation=q;
+          t.localPosition=t.localPosition+t.localRotation*pos.MultiplyPoint(new Vector3(0.0f,0.0f,0.0f));
+          t.localRotation=t.localRotation*q;
         }
         return 0;
     }

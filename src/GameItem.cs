@@ -105,10 +105,10 @@ public class GameItem
 		}
 		flagsTaken = 1;
 		
-		landCarFlag = getParamNum("landCarFlag");
-		landBoatFlag = getParamNum("landBoatFlag");
-		landPlaneFlag = getParamNum("landPlaneFlag");
-		landHeliFlag = getParamNum("landHeliFlag");
+		landCarFlag = getParamNum(0, "landCarFlag", 0);
+		landBoatFlag = getParamNum(0, "landBoatFlag", 0);
+		landPlaneFlag = getParamNum(0, "landPlaneFlag", 0);
+		landHeliFlag = getParamNum(0, "landHeliFlag", 0);
 		
 		if (landBoatFlag == 0 && landPlaneFlag == 0 && landHeliFlag == 0 && landCarFlag == 0 ) {
 			landBoatFlag = 1;
@@ -165,7 +165,7 @@ public class GameItem
 				
 				s = s.Trim();
 				
-				if(s.Length == 0) break;
+				if(s.Length == 0) continue;
 				
 				int commntInd = s.IndexOf("//");
 				if(commntInd == 0) { continue;}
@@ -207,7 +207,7 @@ public class GameItem
 		
 		float f = 0;
 		try {
-			f = float.Parse(pS[ind]);
+			f = float.Parse(pS[ind], System.Globalization.CultureInfo.InvariantCulture);
 		} catch(System.Exception e) {f = dfl;}
 		
  		return f;
@@ -236,9 +236,9 @@ public class GameItem
 		float fZ = 0;
 		
 		try {
-			fX = float.Parse(pS[ind*3+0]);
-			fY = float.Parse(pS[ind*3+1]);
-			fZ = float.Parse(pS[ind*3+2]);
+			fX = float.Parse(pS[ind*3+0], System.Globalization.CultureInfo.InvariantCulture);
+			fY = float.Parse(pS[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
+			fZ = float.Parse(pS[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
 		} catch(System.Exception e) {return noFoundVect;}
 		
  		Vector3 v = new Vector3(fX, fY, fZ);
@@ -290,6 +290,7 @@ public class GameItem
 		} else {
 			showState = 3;
 		}
+		download.Dispose();
 
 	}
 

@@ -307,12 +307,12 @@ Landscape and light follow the camera.
         pos3 = pos2 - pos1;
         
         // move camera to new position
-        if (pos3.magnitude > Time.fixedDeltaTime * chaseSpeed)
+        if (pos3.magnitude > Time.deltaTime * chaseSpeed)
         {
             pos3.Normalize();
-            pos1.x += pos3.x * Time.fixedDeltaTime * chaseSpeed;
-            pos1.y += pos3.y * Time.fixedDeltaTime * chaseSpeed;
-            pos1.z += pos3.z * Time.fixedDeltaTime * chaseSpeed;
+            pos1.x += pos3.x * Time.deltaTime * chaseSpeed;
+            pos1.y += pos3.y * Time.deltaTime * chaseSpeed;
+            pos1.z += pos3.z * Time.deltaTime * chaseSpeed;
         }
         else
         {
@@ -429,7 +429,7 @@ according to the chase mode and turned according to the view mode.
             if (floorCube != null && floorCube1 != null) 
             {
                 // compute model world location
-                mpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+                mpos = ctx.mobj.transform.position;
                 
                 // set small floor
                 mpos.y = floorCube.transform.localPosition.y;
@@ -451,7 +451,7 @@ according to the chase mode and turned according to the view mode.
                 // adjust landscape and near and far clips
                 // adjusted to not clip buildings, 1000 is asset file range
                 if (chaseMode == 0 && ctx.mType != Context.M_CAR) {
-                    mpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+                    mpos = ctx.mobj.transform.position;
                     float range = mpos.magnitude;
                     if (range < 40)
                         range = 40;
@@ -469,13 +469,13 @@ according to the chase mode and turned according to the view mode.
         if (ctx.mobj != null) 
         { 
             // follow camera point
-            mposFollow = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition + followPoint);
+            mposFollow = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(followPoint);
 
             // camera direction of travel
-            mposLookAt = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition + lookAtPoint);
+            mposLookAt = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(lookAtPoint);
 
             // camera looks at me
-            mpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+            mpos = ctx.mobj.transform.position;
             
             // project angle of camera follow point unto x/z plane
             Vector3 a2 = mposFollow - mpos;

@@ -71,7 +71,7 @@ public class ParamsRecord
 
 		float f = 0;
 		try {
-			f = float.Parse(s);
+			f = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 		} catch(System.Exception e) {f = dfl;}
 
 		return f;

@@ -11,7 +11,9 @@ public class AC3DLoaderTests
     [Fact]
     public void AnAc3dFileBecomesNamedPlacedMeshObjects()
     {
-        GameObject root = new AC3DLoader().load(Data("heli.ac")).createGameObject();
+        // on a device whose numbers have a decimal comma the file's numbers keep their dots
+        GameObject root = null;
+        Game.InCommaLocale(() => root = new AC3DLoader().load(Data("heli.ac")).createGameObject());
 
         Assert.Equal("heli", root.name);
         Transform body = root.transform.Find("body");
@@ -25,7 +27,8 @@ public class AC3DLoaderTests
         Assert.Equal(36, mesh.triangles.Length);
         Assert.Equal(new Vector3(2, 1, 4), mesh.bounds.size);
         Assert.Equal(3, rotor.GetComponent<MeshFilter>().sharedMesh.vertexCount);
-        Assert.Equal(new Color(1, 0, 0, 0), body.GetComponent<MeshRenderer>().sharedMaterial.color);
+        // trans 0: opaque
+        Assert.Equal(new Color(1, 0, 0, 1), body.GetComponent<MeshRenderer>().sharedMaterial.color);
         Object.Destroy(root);
     }
 

@@ -1,7 +1,9 @@
 // The flight screen (LevelMenu on the flight level as the player builds it), used as the player does: typed
 // touches, axes, keys and clicks on the main menu's Start and the flight's buttons.
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -169,6 +171,27 @@ public class FlightTests
         rx = ctx.model.GetComponent<ModelControl>().getReceivers()[0];
         Assert.Equal(0.4f, (float)Field(rx, "autoLevelCoef"), 3);
     }
+
+    [Fact]
+    public void TheCamerasAimAtTheBodyWhereItsFilePlacesItAndItsMeshesKeepTheirPlaceInTheirColliders()
+    {
+        // the imported heli's folder, its body standing 0.5 m above the model's origin
+        Assert.True(Game.ToMainMenu());
+        ZipFile.ExtractToDirectory(Path.Combine(Path.GetDirectoryName(Here()), "data", "ImpHeli.zip"), Application.persistentDataPath);
+        string ac = Application.persistentDataPath + "/ImpHeli/ImpHeli.ac";
+        File.WriteAllText(ac, File.ReadAllText(ac).Replace("name \"body\"", "name \"body\"\nloc 0 0.5 0"));
+        Context.getContext().loadDownloadedModels();
+        Context ctx = Fly("ImpHeli", fresh: false);
+        Transform body = ctx.mobj.transform;
+        foreach (Transform cam in new[] { Camera.main.transform, GameObject.Find("CloseUpCam").transform })
+            Assert.True(Vector3.Angle(cam.forward, body.position - cam.position) < 1, cam.name + " looking " + cam.forward);
+        // the fuselage (loc 0.1 0.125 0, its quad 0.125 below) is 0.1 m along the body's x
+        Transform fuselage = body.Find("fuselage");
+        Vector3 centre = fuselage.TransformPoint(fuselage.GetComponent<BoxCollider>().center);
+        Assert.True((centre - body.TransformPoint(new Vector3(0.1f, 0, 0))).magnitude < 0.001f, "fuselage at " + body.InverseTransformPoint(centre));
+    }
+
+    static string Here([CallerFilePath] string here = "") => here;
 
     [Fact]
     public void TheTransformersButtonsSwitchItsMode()

@@ -1,6 +1,7 @@
 // The harness the tests share: a fresh engine with its own data folder and the player's levels, level 0 loaded;
 // frames run until a condition holds; commands typed as at the player's prompt.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -46,4 +47,16 @@ public static class Game
     public static void Do(string command) => shell.Run(command);
 
     public static string Screen() => Shell.ScreenText();
+
+    /// Runs the action as on a device whose numbers have a decimal comma (and a dot between thousands).
+    public static void InCommaLocale(Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try { action(); }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
 }

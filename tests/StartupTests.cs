@@ -89,6 +89,21 @@ public class StartupRulesTests
     }
 
     [Fact]
+    public void AFieldsParamsAreReadPastBlankLinesWithTheirDotsAndWithoutFlagsTakeEveryModel()
+    {
+        Game.InCommaLocale(() =>
+        {
+            var field = new GameItem { paramLines = new[] { "conentType 3", "", "modelStartPos 4 -1.5 0", "gameType 1" } };
+            Assert.Equal(new Vector3(4, -1.5f, 0), field.getParamVect(Vector3.zero, "modelStartPos", 0));
+            Assert.Equal(1f, field.getParamNum("gameType", 0));
+            Assert.Equal(new[] { 1f, 1f, 1f, 1f }, new[] { field.landBoatFlag, field.landCarFlag, field.landHeliFlag, field.landPlaneFlag });
+            var lake = new GameItem { paramLines = new[] { "landBoatFlag 1" } };
+            lake.loadParams();
+            Assert.Equal(new[] { 1f, 0f, 0f, 0f }, new[] { lake.landBoatFlag, lake.landCarFlag, lake.landHeliFlag, lake.landPlaneFlag });
+        });
+    }
+
+    [Fact]
     public void TheLicenceServerRefusesAndTheMembersStoreContentIsLocked()
     {
         Game.Start();

@@ -2,6 +2,7 @@ namespace com.evnero.loaders.ac3d
 {
 	using System;
 	using Color = UnityEngine.Color;
+	using CultureInfo = System.Globalization.CultureInfo;
 	using StreamReader = System.IO.StreamReader;
 
 	using CVLog = com.evnero.util.CVLog;
@@ -61,6 +62,7 @@ namespace com.evnero.loaders.ac3d
                 AC3DHeader header = loadHeader();
                 if (header == null)
                 {
+                    reader.Close();
                     return model;
                 }
                 model.header = header;
@@ -175,34 +177,34 @@ namespace com.evnero.loaders.ac3d
                 name = tokens.nextToken();
                 tokens.nextToken();
             }
-            r = System.Convert.ToSingle(tokens.nextToken());
-            g = System.Convert.ToSingle(tokens.nextToken());
-            b = System.Convert.ToSingle(tokens.nextToken());
+            r = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+            g = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+            b = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
             colour = new Color(r, g, b);
 
             tokens.nextToken();
-            r = System.Convert.ToSingle(tokens.nextToken());
-            g = System.Convert.ToSingle(tokens.nextToken());
-            b = System.Convert.ToSingle(tokens.nextToken());
+            r = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+            g = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+            b = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
             ambient = new Color(r, g, b);
 
             tokens.nextToken();
-            r = System.Convert.ToSingle(tokens.nextToken());
-            g = System.Convert.ToSingle(tokens.nextToken());
-            b = System.Convert.ToSingle(tokens.nextToken());
+            r = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+            g = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+            b = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
             emissive = new Color(r, g, b);
 
             tokens.nextToken();
-            r = System.Convert.ToSingle(tokens.nextToken());
-            g = System.Convert.ToSingle(tokens.nextToken());
-            b = System.Convert.ToSingle(tokens.nextToken());
+            r = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+            g = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+            b = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
             specular = new Color(r, g, b);
 
             tokens.nextToken();
-            shininess = System.Convert.ToSingle(tokens.nextToken());
+            shininess = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
 
             tokens.nextToken();
-            translucency = System.Convert.ToSingle(tokens.nextToken());
+            translucency = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
 
             return new AC3DMaterial(materialIndex, name, colour, ambient, emissive, specular, shininess, translucency);
         }
@@ -311,31 +313,31 @@ namespace com.evnero.loaders.ac3d
                 }
                 else if (token.Equals("texoff"))
                 {
-                    texoffX = System.Convert.ToSingle(tokens.nextToken());
-                    texoffY = System.Convert.ToSingle(tokens.nextToken());
+                    texoffX = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+                    texoffY = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
                 }
                 else if (token.Equals("texrep"))
                 {
-                    texrepX = System.Convert.ToSingle(tokens.nextToken());
-                    texrepY = System.Convert.ToSingle(tokens.nextToken());
+                    texrepX = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+                    texrepY = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
                 }
                 else if (token.Equals("rot"))
                 {
                     for (int i = 0; i < 9; i++)
                     {
-                        rotationData[i] = System.Convert.ToSingle(tokens.nextToken());
+                        rotationData[i] = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
                     }
                 }
                 else if (token.Equals("loc"))
                 {
                     for (int i = 0; i < 3; i++)
                     {
-                        locationData[i] = System.Convert.ToSingle(tokens.nextToken()) * scale;
+                        locationData[i] = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture) * scale;
                     }
                 }
                 else if (token.Equals("crease"))
                 {
-                    crease = System.Convert.ToSingle(tokens.nextToken());
+                    crease = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
                 }
                 else if (token.Equals("url"))
                 {
@@ -350,9 +352,9 @@ namespace com.evnero.loaders.ac3d
                         line = reader.ReadLine();
                         tokens = new StringTokenizer(line, " ");
                         float[] vertex = new float[3];
-                        vertex[0] = System.Convert.ToSingle(tokens.nextToken()) * scale;
-                        vertex[1] = System.Convert.ToSingle(tokens.nextToken()) * scale;
-                        vertex[2] = System.Convert.ToSingle(tokens.nextToken()) * scale;
+                        vertex[0] = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture) * scale;
+                        vertex[1] = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture) * scale;
+                        vertex[2] = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture) * scale;
                         vertexList.Add(vertex);
                     }
                     vertices = vertexList.ToArray();
@@ -519,8 +521,8 @@ namespace com.evnero.loaders.ac3d
                 int index = System.Convert.ToInt32(token);
                 surfVertList.Add(index);
                 float[] textCoord = new float[2];
-                textCoord[0] = System.Convert.ToSingle(tokens.nextToken());
-                textCoord[1] = System.Convert.ToSingle(tokens.nextToken());
+                textCoord[0] = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
+                textCoord[1] = System.Convert.ToSingle(tokens.nextToken(), CultureInfo.InvariantCulture);
                 textCoordList.Add(textCoord);
             }
 

@@ -18,7 +18,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			index_Renamed = index;
 			this.name = name;
-			colour_Renamed = new Color(colour.r, colour.g, colour.b, translucency);
+			colour_Renamed = new Color(colour.r, colour.g, colour.b, 1 - translucency);
 			amb = new Color(ambient.r, ambient.g, ambient.b);
 			emis = new Color(emissive.r, emissive.g, emissive.b);
 			spec = new Color(specular.r, specular.g,specular.b);
