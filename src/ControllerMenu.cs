@@ -78,7 +78,8 @@ public class ControllerMenu : MonoBehaviour
 		updateTimer1 ();
 		updateTimer2 ();
 
-		ctx.addMan.Update (Time.deltaTime, Context.LEVEL_PLAY, false);
+		if (ctx != null)
+			ctx.addMan.Update (Time.deltaTime, Context.LEVEL_PLAY, false);
 		if (met1 != null) {
 			met1.update (Time.deltaTime);
 		}
@@ -102,7 +103,7 @@ public class ControllerMenu : MonoBehaviour
 	}
 	
 	void OnGUI(){
-		if (ctx == null)
+		if (ctx == null || mn == null)
 			return;
 
 		GUI.matrix = Matrix4x4.TRS (new Vector3 (0, 0, 0), Quaternion.identity, new Vector3 (Screen.width / Context.getDesignWidth (), Screen.height / Context.getDesignHeight (), 1));		

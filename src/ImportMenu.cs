@@ -98,6 +98,10 @@ public class ImportMenu : MonoBehaviour {
 	
 	void OnGUI () {
         ctx = Context.getContext();
+        if (ctx == null || mn == null)
+        {
+            return; // this happens when exiting the game, or when the UI could not be created
+        }
 
         if (ctx.getExitFlag() == 1) {
 			menuState = Context.LEVEL_EXIT;

@@ -97,6 +97,7 @@ public class LevelMenu : MonoBehaviour
 		{
 			UnityEngine.Debug.Log("Unable to init UI - state=" + ui.state);
 			ui = null;
+			inited = 1;
 			return;
 		}
 
@@ -168,6 +169,8 @@ public class LevelMenu : MonoBehaviour
 			return;
 		if (inited == 0)
 			init();
+		if (mn == null)
+			return;
 
 		recButtonFlag = 0;
 		mn[0].update(recButtonFlag);
@@ -1919,7 +1922,7 @@ public class LevelMenu : MonoBehaviour
 			autoElevatorCoef = 0;
 			planeHoverCoef = 25;
 			propDampingCoef = 25;
-			cyclicGyroCoef = 1;
+			cyclicGyroCoef = 100;
 		}
 
 		uim.goList.Add(ui.CreateText(0.1f, ap - 7 * ad, 0.3f, 0.1f, "text1", "Auto Ailerons: " + (int)autoAileronCoef));

@@ -203,6 +203,9 @@ public class MainMenu : MonoBehaviour
 
     void OnGUI()
     {
+        if (mn == null)
+            return;
+
         recButtonFlag = 0;
         mn[0].update(recButtonFlag);
 
@@ -445,7 +448,7 @@ public class MainMenu : MonoBehaviour
 
         s = s.Trim();
 
-        String[] sp = s.Split(' ');
+        String[] sp = s.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (sp == null)
             return null;
         if (sp.Length == 0)
@@ -457,7 +460,7 @@ public class MainMenu : MonoBehaviour
             f[ii] = -999f;
             try
             {
-                f[ii] = int.Parse(sp[ii]);
+                f[ii] = float.Parse(sp[ii]);
             }
             catch (Exception)
             {
@@ -820,7 +823,7 @@ public class MainMenu : MonoBehaviour
             Application.LoadLevel(Context.LEVEL_CONTROLLER_SETUP);
             return;
         }
-        GUI.Label(new Rect(getX(0.2f), getY(0.4f), getX(0.6f), getY(0.10f)), "For new GamePad you need to assign the controls");
+        uim.goList.Add(ui.CreateText(0.2f, 0.4f, 0.6f, 0.1f, null, "For new GamePad you need to assign the controls"));
 
         uim.goList.Add(ui.CreateButton(0.19f, 0.5f, 0.3f, 0.1f, null, "Use Saved Controls", null, () =>
         {
@@ -1458,7 +1461,7 @@ public class MainMenu : MonoBehaviour
             menuState = Context.LEVEL_WEATHER1;
         }));
 
-        uim.goList.Add(ui.CreateButton(v4, h, 0.2f, 0.1f, null, "Back", getWindStyle(4), () =>
+        uim.goList.Add(ui.CreateButton(v4, h, 0.2f, 0.1f, null, "Back", null, () =>
         {
             ctx.selWind = ctx.curWind;
             menuState = Context.LEVEL_MENU;

@@ -371,7 +371,7 @@ using System;
 
             // The menu is driven only after the cube work, so mainMenuUpdate sees the texture
             // state of this frame.
-            mn[0].update(mainMenuFlag);
+            if (mn != null) mn[0].update(mainMenuFlag);
 
         }
 
@@ -552,8 +552,8 @@ using System;
                 }
 
                 // The button label is rebuilt every frame from the state: 1, 9 and 10 give
-                // Loading, 4 and 6 Retry, 2 Cancel, and 0 Purchase or Order. Below, states 1, 7
-                // and 8 are relabelled Select.
+                // Loading, 4 and 6 Retry, 2 Cancel, and 0 Purchase or Order, or Ordered while an
+                // order is pending. Below, states 1, 7 and 8 are relabelled Select.
                 buyBtText = "";
                 if (gItems[curInd].state == 1 | gItems[curInd].state == 9 | gItems[curInd].state == 10) buyBtText = "Loading";
                 if (gItems[curInd].state == 4) buyBtText = "Retry";
@@ -564,6 +564,7 @@ using System;
                     if (ctx.membersFlag == 0) buyBtText = "Purchase";
                     else buyBtText = "Order";
                 }
+                if (gItems[curInd].orderState == 1) buyBtText = "Ordered";
 
                 // display Delete button when imported$ show
                 if (gItems[curInd].importedContent == 1)
@@ -801,6 +802,8 @@ using System;
 
                 ctx.modelItems = newItems;
                 gItems = ctx.modelItems;
+                if (ctx.curModel > curInd || ctx.curModel == s) ctx.curModel--;
+                gInd = ctx.curModel;
 
                 Application.LoadLevel(Context.LEVEL_PURCHASE);
 

@@ -46,6 +46,7 @@ public class ScreenShot : MonoBehaviour
             RenderTexture.active = null; // added to avoid errors
             Destroy(rt);
             byte[] bytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
             string filename = ScreenShotName(resWidth, resHeight);
             
             FileUtils.WriteAllBytes("", "", filename, bytes);

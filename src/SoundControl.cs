@@ -325,7 +325,7 @@ public class SoundControl
                         if (Mathf.Abs(avel.x) > 0.002 * bladeFlexCoef ||
                             Mathf.Abs(avel.z) > 0.002 * bladeFlexCoef)
                         {
-                            pws = Mathf.Abs(mctx.relativePropPitchDegree) - bladeStallDeg;
+                            pws = (Mathf.Abs(mctx.relativePropPitchDegree) - bladeStallDeg) / bladeStallDeg;
                             if (pws > 1.0f) pws = 1.0f;
                             sres[this.heliBladeSound].setPitchAndGain(1.0f, pws * 0.4f);
                         }

@@ -67,6 +67,7 @@ public class SoundResource
             if (asr.GetComponent<AudioSource>().clip != null)
             {
                 Debug.Log("=================SoundResource: Init: LOADED!!");
+                loadState = 2;
             }
             if (asr.GetComponent<AudioSource>().clip == null)
             {
@@ -142,8 +143,9 @@ public class SoundResource
                     asr.spatialBlend = 1.0f;
                     asr.priority = ind;
                     asr.rolloffMode = AudioRolloffMode.Linear;
-                    loadState = 2;
+                    loadState = asr.GetComponent<AudioSource>().clip != null ? 2 : -1;
                 }
+                www.Dispose();
             }
         }
         else if (loadState == 2)

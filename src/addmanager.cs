@@ -186,7 +186,7 @@ public class AddManager
 		if(s==null) { return null; }
 		
 		s=s.Trim();
-		string[] sa=s.Split(' ');
+		string[] sa=s.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
 		
 		if(sa==null) 	{ return null; }
 		if(sa.Length==0) 	{ return null; }
@@ -198,7 +198,7 @@ public class AddManager
 			ff[i]=-999;
 			try
 			{
-				ff[i]=int.Parse(sa[i]);
+				ff[i]=float.Parse(sa[i]);
 			}catch(Exception){}
 		}
 		
@@ -437,7 +437,9 @@ private void buildBanner(AdRequest adr)
         Debug.Log("HandleInterstitialFailedToLoad event received with message: " + args.Message);
         
         ctx.addMan.addState=ctx.addMan.ADD_STATE0;
+		interstitual.Destroy();
 		interstitual=null;
+		interRequested=0;
 		
 		ctx.addMan.loadCount=0;
 		

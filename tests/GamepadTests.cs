@@ -18,8 +18,10 @@ public class GamepadTests
     {
         ToWizard();
         // throttle forward reads -1 on this pad, rudder right +1, elevator forward -1, aileron right +1
-        foreach (string step in new[] { "X2 -1", "X4 1", "X6 -1", "X5 1" })
+        foreach (var (prompt, step) in new[] { ("1. Hold LEFT stick full FORWARD", "X2 -1"), ("2. Hold LEFT stick full RIGHT", "X4 1"),
+                                               ("3. Hold RIGHT stick full FORWARD", "X6 -1"), ("4. Hold RIGHT stick full RIGHT", "X5 1") })
         {
+            Assert.Contains(prompt, Game.Screen());
             Game.Do("axis " + step);
             Game.Do("frames 10");
         }

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +48,28 @@ public class PartsTests
         // version 2 lets the heading go while the stick is off centre
         float steering = g.updateGyroAxis(2, 0.02f, 0.5f, 0, 0.0002f * pi2, 5 * pi2, 2 * pi2, 30 * pi2 / 360, 0, 1, 1, 1, 1);
         Assert.Equal(0.5f, steering, 4);
+    }
+
+    [Fact]
+    public void ASoundFromTheResourcesGetsReadyAndPlays()
+    {
+        EngineHost.Reset();
+        string root = Resources.root;
+        Resources.root = Path.Combine(Path.GetTempPath(), "simsound-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Resources.root + "/wavdata");
+        File.WriteAllBytes(Resources.root + "/wavdata/heli.wav", new byte[] { 0 });
+        var model = new GameObject("model");
+        var heli = new SoundResource();
+        try { heli.init(1, "wavdata/heli.wav", 1, model, 0); }
+        finally { Resources.root = root; }
+        bool ready = false;
+        for (int i = 0; i < 3 && !ready; i++)
+            ready = heli.isReady();
+        Assert.True(ready);
+        heli.playSource();
+        AudioSource source = model.transform.Find("audio0").GetComponent<AudioSource>();
+        Assert.True(source.isPlaying);
+        Assert.True(source.loop);
     }
 
     [Fact]

@@ -151,6 +151,12 @@ public class ShopTests
         Seconds(5f);
         Assert.Equal(1f, ads.bannerShown);          // back after the pause (5 s)
 
+        // the network has no interstitial once: another is asked for
+        AdEvents.events.Clear();
+        ads.HandleInterstitialFailedToLoad(null, new AdFailedToLoadEventArgs { Message = "No fill" });
+        Seconds(0.1f);
+        Assert.Contains("interstitial loaded", AdEvents.events);
+
         Fly();
         Fly();
         Assert.DoesNotContain("interstitial opened", AdEvents.events);
@@ -200,9 +206,11 @@ public class ShopTests
             Game.Do("click Next");
         Assert.Contains("button [delete] Delete", Game.Screen());
         Assert.DoesNotContain("In Store", Game.Screen());
+        string current = ctx.modelItems[ctx.curModel].title;
         Game.Do("click Delete");
         Assert.False(Directory.Exists(dir));
         Assert.DoesNotContain(ctx.modelItems, g => g.title == "MyHeli");
         Assert.Same(ctx.modelItems, PurchaseMenu.gItems);
+        Assert.Equal(current, ctx.modelItems[ctx.curModel].title);   // the chosen model stays chosen
     }
 }
