@@ -460,7 +460,7 @@ public class MainMenu : MonoBehaviour
             f[ii] = -999f;
             try
             {
-                f[ii] = float.Parse(sp[ii]);
+                f[ii] = float.Parse(sp[ii], System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -478,7 +478,7 @@ public class MainMenu : MonoBehaviour
         String s = string.Empty;
         for (int ii = 0; ii < f.Length; ii++)
         {
-            s = s + " " + f[ii];
+            s = s + " " + f[ii].ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
         return s;
     }

@@ -198,7 +198,7 @@ public class AddManager
 			ff[i]=-999;
 			try
 			{
-				ff[i]=float.Parse(sa[i]);
+				ff[i]=float.Parse(sa[i], System.Globalization.CultureInfo.InvariantCulture);
 			}catch(Exception){}
 		}
 		
