@@ -95,7 +95,8 @@ public class SimMotor: SimPart, GearBoxInterface
         maxRPM = pr.getParamNum(maxRPM, "maxRPM");
         motorRotatingMass = pr.getParamNum(motorRotatingMass, "motorRotatingMass");
         motorRotatingMassDiam = pr.getParamNum(motorRotatingMassDiam, "motorRotatingMassDiam");
-        powerCurveWatts = readArray(pr, "powerCurveWatts");
+        motorMI = computeMI(0.5f, motorRotatingMass, motorRotatingMassDiam);
+        powerCurveWatts = readArray(pr, "powerCurveWatts") ?? powerCurveWatts;
         inputName = inputThrotName;
         inputType = inputThrotType;
     }
@@ -203,8 +204,9 @@ public class SimMotor: SimPart, GearBoxInterface
         for (int i = 0; i < 100; i++)
         {
             float v = pr.getParamNum(s, i);
-            if (v == ParamsRecord.P_ERR && i > 0)
+            if (v == ParamsRecord.P_ERR)
             {
+                if (i == 0) return null;
                 float[] ret = new float[i];
                 for (int ii = 0; ii < i; ii++)
                 {

@@ -307,8 +307,8 @@ public class Joystick : MonoBehaviour
 
             if (touchzoneInset.Contains(touch.position))
             {
-                // Latch the finger if it touches this joystick.
-                if (lastFingerId == -1 || lastFingerId != touch.fingerId)
+                // Latch the finger if it touches this joystick and no finger is latched.
+                if (lastFingerId == -1)
                 {
                     lastFingerId = touch.fingerId;
                     if (fixedStickPosition)

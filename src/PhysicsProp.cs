@@ -144,8 +144,8 @@ public class PhysicsProp : PhysicsPart{
 		}
 		propMI = propMass * propDiamInch * propDiamInch * 0.125f;
 
-        waterDist = pr.getParamNum(debug, "waterDist");
-		waterCoef = pr.getParamNum(debug, "waterCoef");
+        waterDist = pr.getParamNum(waterDist, "waterDist");
+		waterCoef = pr.getParamNum(waterCoef, "waterCoef");
         transformType = pr.getParamNum(transformType, "transformType");
 		inputAileChanel = pr.getParamNum(inputAileChanel, "inputAileChanel");
 		inputAileName = pr.getParamVal(inputAileName, "inputAileName");
@@ -185,7 +185,7 @@ public class PhysicsProp : PhysicsPart{
         propPrecessionForce = pr.getParamNum(propPrecessionForce, "propPrecessionForce");
 		propTorqCoef = pr.getParamNum(propTorqCoef, "propTorqCoef");
 
-		propVer = pr.getParamNum(propTorqCoef, "propVer");
+		propVer = pr.getParamNum(propVer, "propVer");
 		propTorqMaxSpeed = pr.getParamNum(propTorqMaxSpeed, "propTorqMaxSpeed");
 		propWindmillAdjustment = pr.getParamNum(propWindmillAdjustment, "propWindmillAdjustment");
 		renderGroupName = pr.getParamVal(renderGroupName, "renderGroupName");
@@ -213,7 +213,7 @@ public class PhysicsProp : PhysicsPart{
 			dampSpeedMS = pr.getParamNum(dampSpeedMS , "dampSpeedMS");
 			dampRotDegSec = pr.getParamNum(dampRotRS , "dampRotDegSec");
 			if (dampRotDegSec > 0) {
-				dampRotRS = Mathf.PI * dampRotDegSec / 360;
+				dampRotRS = Mathf.PI * dampRotDegSec / 180;
 			} else {
 				dampRotRS = -1;
 			}
@@ -949,7 +949,7 @@ public class PhysicsProp : PhysicsPart{
         }
 
         float propSpeedAdjust = 1f;
-        propSpeedAdjust = Math.Abs(localSpeedVect.x * localSpeedVect.x + localSpeedVect.z * localSpeedVect.z);
+        propSpeedAdjust = (float)Math.Sqrt(localSpeedVect.x * localSpeedVect.x + localSpeedVect.z * localSpeedVect.z);
 		  
 
         if (propSpeedAdjust > translationalMaxSpeedMs)
@@ -966,7 +966,7 @@ public class PhysicsProp : PhysicsPart{
 
 		Vector3 tPos = new Vector3(0,0,0);
         try{
-			propThrust = computeGroundEffectAtPos(tPos, propThrust);
+			propThrust = computeGroundEffectAtPos(ref tPos, propThrust);
 			tPos = computeConningAtPos(tPos);
 		} catch (Exception e)
         {
@@ -1030,7 +1030,7 @@ public class PhysicsProp : PhysicsPart{
         return v;         
     }
 
-    internal virtual float computeGroundEffectAtPos(Vector3 tPos, float thrust)
+    internal virtual float computeGroundEffectAtPos(ref Vector3 tPos, float thrust)
     {
         if (groundDistanceCoef == 0)
         {
@@ -1219,7 +1219,7 @@ public class PhysicsProp : PhysicsPart{
 
         float dampHeli = Vector3.Angle(this.transform.InverseTransformDirection(Vector3.up), Vector3.up);
 
-        float angMag = gyroRot.magnitude;
+        float angMag = mctx.body.angularVelocity.magnitude;
         float speedmag = mctx.body.velocity.magnitude; 
 
         if (dampRotRS > 0)

@@ -443,8 +443,10 @@ public class PhysicsWing : PhysicsPart
     float c = 1;
     float c1 = 1;
     if (waterJet == 0) return;
+    float trot0 = trot;
     for (int i = 0; i < waterJet; i++)
     {
+      trot = trot0;
       psys = psysArr[i];
       c = 1;
       c1 = 1;
@@ -669,6 +671,7 @@ public class PhysicsWing : PhysicsPart
     uw.sidewayFrictionCoef = 1;
     uw.sidewaySlipCoef = 1;
 
+    uw.axisBrake = 0;
     if (mag < 0.3f)
     {
       if (mctx.curThrot < 0.1f)

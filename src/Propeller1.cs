@@ -18,7 +18,7 @@ public class Propeller1 : MonoBehaviour {
     public Vector3 liftVect = new Vector3(0f, 1.0f, 0f);
     /// <summary>
     /// Thrust rises from thrustZero at rest to thrustOpt at this speed and falls to zero at
-    /// maxSpeed.
+    /// maxSpeed, at full throttle; both speeds scale with the throttle.
     /// </summary>
     public float optSpeed = 10; // opt speed in m/s
     public float maxSpeed = 25; // max speed in m/s
@@ -142,25 +142,25 @@ public class Propeller1 : MonoBehaviour {
           // Example with the defaults at full throttle: speedY 5 gives 6 + 3.8 × 0.5 = 7.9 N, and
           // speedY 15 gives 9.8 × 10/15 ≈ 6.5 N.
           if(speedY<=maxSpeed1) {
-             if(speedY<=optSpeed) {
-                  thrust = linValue(0, optSpeed, thrustZero, thrustOpt, speedY);
+             if(speedY<=optSpeed1) {
+                  thrust = linValue(0, optSpeed1, thrustZero, thrustOpt, speedY);
              } else {
-                  thrust = linValue(optSpeed, maxSpeed, thrustOpt, 0, speedY);
+                  thrust = linValue(optSpeed1, maxSpeed1, thrustOpt, 0, speedY);
              }
           } else {
              // Beyond maxSpeed1 the excess speed goes through the same curve and becomes a reverse
              // force of half the size. For example, 30 m/s at full throttle leaves an excess of 5
              // and gives -3.95 N.
              speedY = speedY - maxSpeed1;
-             if(speedY<=optSpeed) {
-                  thrust = linValue(0, optSpeed, thrustZero, thrustOpt, speedY);
+             if(speedY<=optSpeed1) {
+                  thrust = linValue(0, optSpeed1, thrustZero, thrustOpt, speedY);
              } else {
-                  thrust = linValue(optSpeed, maxSpeed, thrustOpt, 0, speedY);
+                  thrust = linValue(optSpeed1, maxSpeed1, thrustOpt, 0, speedY);
              }
              thrust = -thrust*0.5f;
           }
           thrust = thrust*f;
-          localLiftVect = liftVect;
+          localLiftVect = liftVect.normalized;
           localLiftVect = localLiftVect*thrust;
           worldLiftPos = transform.TransformPoint(localLiftPos);
           worldLiftVect = transform.TransformDirection(localLiftVect);

@@ -421,7 +421,7 @@ public class SimMixer: SimPart {
 			//speed range adjust
 			try{
 				float s = mctx.body.velocity.magnitude;
-				s = s / 2.2369f; //mph to m/s
+				s = s * 2.2369f; //m/s to mph
 				if (mctx.ctx.demoMode > 0) {
 					s = mode1HighSpeedMPH;
 				}

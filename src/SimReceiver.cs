@@ -239,7 +239,7 @@ public class SimReceiver : SimPart
 
         autoDriftCtlZoneCoef = pr.getParamNum(autoDriftCtlZoneCoef, "autoDriftCtlZoneCoef");
         autoLevel = pr.getParamNum(autoLevel, "autoLevel");
-        autoHover = pr.getParamNum(autoLevel, "autoHover");
+        autoHover = pr.getParamNum(autoHover, "autoHover");
 
         setPIDGain();
 
@@ -561,6 +561,8 @@ public class SimReceiver : SimPart
 
             if (heightSet == true)
                 pCtl2 = -vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y, mctx.gameObject.transform.position.y);
+            else
+                pCtl2 = 0;
 
             // The climb-rate PID only runs while a command is given; pCtl1 is zeroed otherwise so
             // only the height hold acts.

@@ -390,7 +390,7 @@ float trt= ctx.ctl.getAxis(tc);
 
     GameObject findObject(string name, GameObject go){
         if(go==null){return null;}
-        if(go.transform.childCount==0){
+        if(go.transform.childCount==0 || go.name==name){
             if(go.name==name){
                 return go;
             }

@@ -357,7 +357,7 @@ public class WheelDataNew
             uw.axisBrake = 0;
         }
         float rest = 1;
-        if (curSpeed < 1)
+        if (curSpeed < 1 && groundSpeed < 1)
         {
             rest = restCoef;
         }

@@ -1,9 +1,10 @@
 /*
  * Turns a loaded wind script into a wind vector at any point in space. calcWind runs once per
  * frame: it reloads the script when loadFlag asks for it, then advances the script by dt.
- * getWindVect turns the world around by windDir. It adds up every active source in ws.winDef, each
- * one bent by its curves, masked and then rotated back into place. rotXYZ builds every rotation it
- * uses. showWindArray samples that field over a centred grid through showWind.
+ * getWindVect turns the world back by windDir. It adds up every active source in ws.winDef, each
+ * one bent by its curves, masked and then rotated back into place, and turns the sum by windDir.
+ * rotXYZ builds every rotation it uses. showWindArray samples that field over a centred grid
+ * through showWind.
  */
 using UnityEngine;
 
@@ -79,7 +80,7 @@ public class Wind {
     // then returns zero.
     ws = null;
     if (windScriptName == null) return;
-    ws = WindCurve.loadScript(WindCurve.windPath, windScriptName);
+    ws = WindCurve.loadScript(windPath, windScriptName);
     if (ws == null) {
       return;
     }
@@ -104,7 +105,7 @@ public class Wind {
       windRot = rotXYZ(windRot, new Vector3(0, 0.017453292f * windDir, 0));
 
       Vector3 currPos = new Vector3(pos.x, pos.y, pos.z);
-      currPos = windRot.MultiplyPoint(currPos);
+      currPos = windRot.inverse.MultiplyPoint(currPos);
 
       float angleDist = 0;
       float angleGen = 0;

@@ -309,6 +309,26 @@ public class FlightTests
     }
 
     [Fact]
+    public void ThePlanesAutoElevatorClimbsOnTheCommandWhateverTheHeightHoldAskedBefore()
+    {
+        Context ctx = Fly("Trainer");
+        ModelControl mc = ctx.model.GetComponent<ModelControl>();
+        SimReceiver rx = mc.getReceivers()[0];
+        rx.setPlaneAP(1, 0, 1, 0, 0, 0);  // Auto Elevator alone, no gyro
+        // the stick centred holds the height; 20 m above it the hold pushes the nose down (elevator forward, +)
+        for (int i = 0; i < 3; i++)
+            rx.PlaneController(Time.fixedDeltaTime);
+        ctx.model.transform.position += Vector3.up * 20;
+        for (int i = 0; i < 3; i++)
+            rx.PlaneController(Time.fixedDeltaTime);
+        Assert.True(rx.getControlData(2) > 0, "elevator " + rx.getControlData(2));
+        // the stick back commands a climb: the elevator goes back
+        mc.sChan[12] = -1;
+        rx.PlaneController(Time.fixedDeltaTime);
+        Assert.True(rx.getControlData(2) < 0, "elevator " + rx.getControlData(2));
+    }
+
+    [Fact]
     public void KeysKAndLWriteScreenshots()
     {
         Fly("Heli");
@@ -333,5 +353,17 @@ public class FlightTests
         Game.Do("wait 3");
         Assert.True(ctx.model.transform.position.x < x - 0.5f, "x " + ctx.model.transform.position.x);
         Assert.Contains("WS 8 mph", Game.Screen());
+
+        // a wind turned by a heading is the same wind turned: at the turned point blows the turned wind
+        Wind wind = new Wind(ctx);
+        wind.windScriptName = "SummerDay3";
+        wind.loadFlag = 1;
+        wind.calcWind(0);
+        Vector3 p = new Vector3(30, 2, 10);
+        Vector3 w0 = wind.getWindVect(p);
+        wind.windDir = 90;
+        Quaternion turn = Quaternion.Euler(0, 90, 0);
+        Vector3 w90 = wind.getWindVect(turn * p);
+        Assert.True((w90 - turn * w0).magnitude < 0.01f, "wind " + w0 + " turned " + w90);
     }
 }
