@@ -170,7 +170,7 @@ public class SoundResource
             loadState = 4;
             ready = true;
         }
-        else
+        else if (loadState != 4)
         {
             ready = false;
         }

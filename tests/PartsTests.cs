@@ -66,6 +66,7 @@ public class PartsTests
         for (int i = 0; i < 3 && !ready; i++)
             ready = heli.isReady();
         Assert.True(ready);
+        Assert.True(heli.isReady());   // asked again (while the model's other sounds load), it stays ready
         heli.playSource();
         AudioSource source = model.transform.Find("audio0").GetComponent<AudioSource>();
         Assert.True(source.isPlaying);
