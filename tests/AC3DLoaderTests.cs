@@ -1,19 +1,16 @@
 using System.IO;
-using System.Runtime.CompilerServices;
 using com.evnero.loaders.ac3d;
 using UnityEngine;
 using Xunit;
 
 public class AC3DLoaderTests
 {
-    static string Data(string name, [CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "data", name);
-
     [Fact]
     public void AnAc3dFileBecomesNamedPlacedMeshObjects()
     {
         // on a device whose numbers have a decimal comma the file's numbers keep their dots
         GameObject root = null;
-        Game.InCommaLocale(() => root = new AC3DLoader().load(Data("heli.ac")).createGameObject());
+        Game.InCommaLocale(() => root = new AC3DLoader().load(Game.Data("heli.ac")).createGameObject());
 
         Assert.Equal("heli", root.name);
         Transform body = root.transform.Find("body");

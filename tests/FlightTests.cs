@@ -3,7 +3,6 @@
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -177,7 +176,7 @@ public class FlightTests
     {
         // the imported heli's folder, its body standing 0.5 m above the model's origin
         Assert.True(Game.ToMainMenu());
-        ZipFile.ExtractToDirectory(Path.Combine(Path.GetDirectoryName(Here()), "data", "ImpHeli.zip"), Application.persistentDataPath);
+        ZipFile.ExtractToDirectory(Game.Data("ImpHeli.zip"), Application.persistentDataPath);
         string ac = Application.persistentDataPath + "/ImpHeli/ImpHeli.ac";
         File.WriteAllText(ac, File.ReadAllText(ac).Replace("name \"body\"", "name \"body\"\nloc 0 0.5 0"));
         Context.getContext().loadDownloadedModels();
@@ -190,8 +189,6 @@ public class FlightTests
         Vector3 centre = fuselage.TransformPoint(fuselage.GetComponent<BoxCollider>().center);
         Assert.True((centre - body.TransformPoint(new Vector3(0.1f, 0, 0))).magnitude < 0.001f, "fuselage at " + body.InverseTransformPoint(centre));
     }
-
-    static string Here([CallerFilePath] string here = "") => here;
 
     [Fact]
     public void TheTransformersButtonsSwitchItsMode()

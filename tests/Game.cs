@@ -3,6 +3,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 
@@ -47,6 +48,9 @@ public static class Game
     public static void Do(string command) => shell.Run(command);
 
     public static string Screen() => Shell.ScreenText();
+
+    /// A file of the tests' data folder (tests/data).
+    public static string Data(string name, [CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "data", name);
 
     /// Runs the action as on a device whose numbers have a decimal comma (and a dot between thousands).
     public static void InCommaLocale(Action action)

@@ -2,15 +2,12 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
 public class ImportTests
 {
-    static string Data(string name, [CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "data", name);
-
     // serves tests/data on 127.0.0.1 until disposed
     sealed class Server : IDisposable
     {
@@ -32,7 +29,7 @@ public class ImportTests
                     while (true)
                     {
                         HttpListenerContext c = listener.GetContext();
-                        string f = Data(c.Request.Url.AbsolutePath.TrimStart('/'));
+                        string f = Game.Data(c.Request.Url.AbsolutePath.TrimStart('/'));
                         if (File.Exists(f))
                             c.Response.OutputStream.Write(File.ReadAllBytes(f));
                         else
@@ -97,7 +94,7 @@ public class ImportTests
         Assert.True(ToImportMenu());
         Context ctx = Context.getContext();
         int models = ctx.modelItems.Length;
-        Game.Do("type file://" + Data("ImpHeli.zip"));
+        Game.Do("type file://" + Game.Data("ImpHeli.zip"));
         Game.Do("click Import");
         Game.Do("frames 30");
         using (var server = new Server())
