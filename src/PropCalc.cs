@@ -14,8 +14,7 @@ public class PropCalc
 	}
 	public static float getPitchRad(float diamInch, float pitchInch)
 	{
-		var r = (float) Math.Atan(pitchInch / (diamInch * Math.PI));
-		return r;
+		return (float) Math.Atan(pitchInch / (diamInch * Math.PI));
 	}
 	/// <summary>
 	/// Example: diameter 10 and pitch 31.4159 give atan(1), so 45 degrees.
@@ -23,14 +22,12 @@ public class PropCalc
 	public static float getPitchDegree(float diamInch, float pitchInch)
 	{
 		var r = (float) Math.Atan(pitchInch / (diamInch * Math.PI));
-		r = (float) (180.0 * (r / Math.PI));
-		return r;
+		return (float) (180.0 * (r / Math.PI));
 	}
 	public static float getPitchInch(float diamInch, float degree)
 	{
-		var f1 = (float) (degree / 180.0f * Math.PI);
-		var r = (float) (Math.Tan(f1) * diamInch * Math.PI);
-		return r;
+		var rad = (float) (degree / 180.0f * Math.PI);
+		return (float) (Math.Tan(rad) * diamInch * Math.PI);
 	}
 	/// <summary>
 	/// Maps an angle to 0..1 and, when a curve is given, reads it by linear interpolation over
@@ -81,16 +78,14 @@ public class PropCalc
 	}
 	public float getRelativePropPitch(float pitchInch, float rpm, float speed)
 	{
-		var r = PropCalc.getPropPitchInch(speed, rpm);
-		var r2 = pitchInch - r;
-		return r2;
+		var zeroPitch = PropCalc.getPropPitchInch(speed, rpm);
+		return pitchInch - zeroPitch;
 	}
 	public float getRelativePropPitchDeg(float diam, float pitchDeg, float rpm, float speed)
 	{
-		var f = PropCalc.getPropPitchInch(speed, rpm);
-		var r = PropCalc.getPitchDegree(diam, f);
-		var f2 = pitchDeg - r;
-		return f2;
+		var zeroPitch = PropCalc.getPropPitchInch(speed, rpm);
+		var zeroPitchDeg = PropCalc.getPitchDegree(diam, zeroPitch);
+		return pitchDeg - zeroPitchDeg;
 	}
 	public static float getPropSpeedMS(float pitchInch, float rpm)
 	{
@@ -109,25 +104,23 @@ public class PropCalc
 			 return -1000;
 		 }
 		 // Example: 20 m/s at 6000 rpm is 0.2 per revolution, times 39.37, giving 7.874.
-		 var p = (speedMs / (rpm / 60.0f)) * 39.37f;
-		 return p;
+		 return (speedMs / (rpm / 60.0f)) * 39.37f;
 	}
 	public static float getPropThrustNt(float diamInch, float deg, float rpm, float propLiftAdjustment, float propSpeedMs, Airfoil wing)
 	{
 		diamInch *= 0.75f;
-		float f1 = 0.000000000050835492f;
+		float coef = 0.000000000050835492f;
 		// Magnitude grows with the square of RPM and the fourth power of the scaled diameter.
-		var f = (((propLiftAdjustment * f1) * rpm) * rpm) * diamInch * diamInch * diamInch * diamInch;
-		var f2 = PropCalc.getPropPitchInch(propSpeedMs, rpm);
-		var pd = PropCalc.getPitchDegree(diamInch, f2);
-		var r = deg - pd;
-		 var r3 = pd * (float) Math.PI / 180.0f;
+		var f = (((propLiftAdjustment * coef) * rpm) * rpm) * diamInch * diamInch * diamInch * diamInch;
+		var zeroPitch = PropCalc.getPropPitchInch(propSpeedMs, rpm);
+		var zeroPitchDeg = PropCalc.getPitchDegree(diamInch, zeroPitch);
+		var attackDeg = deg - zeroPitchDeg;
+		 var zeroPitchRad = zeroPitchDeg * (float) Math.PI / 180.0f;
 		// Lift is projected through the cosine of the inflow angle and drag through its sine, so
 		// drag reduces thrust more as the inflow angle rises.
-		var f3 = (float) Math.Cos(r3) * wing.computeLiftCoef(r) * f;
-		var f4 = -(float) Math.Sin(r3) * (wing.computeDragCoef(r) * f);
-		var f5 = f3 + f4;
-		f = f5;
+		var liftPart = (float) Math.Cos(zeroPitchRad) * wing.computeLiftCoef(attackDeg) * f;
+		var dragPart = -(float) Math.Sin(zeroPitchRad) * (wing.computeDragCoef(attackDeg) * f);
+		f = liftPart + dragPart;
 		if (rpm < 0)
 		{
 			f = -f;
@@ -141,49 +134,48 @@ public class PropCalc
 	public static float getPropTorque(float diamInch, float deg, float rpm, float propDragAdjustment, float propInducedDragAdjustment, float propSpeedMs, Airfoil wing)
 	{
 		diamInch *= 0.75f; // blade = 3/4 radius
-		float f1 = 0.000000000050835492f;
-		float f = ((propDragAdjustment * f1) * rpm * rpm) * diamInch * diamInch * diamInch * diamInch;
-		var f22 = PropCalc.getPropPitchInch(propSpeedMs, rpm);
-		var pd = PropCalc.getPitchDegree(diamInch, f22);
-		var f2 = deg - pd;
-		var f21 = pd * (float) Math.PI / 180.0f;
+		float coef = 0.000000000050835492f;
+		float f = ((propDragAdjustment * coef) * rpm * rpm) * diamInch * diamInch * diamInch * diamInch;
+		var zeroPitch = PropCalc.getPropPitchInch(propSpeedMs, rpm);
+		var zeroPitchDeg = PropCalc.getPitchDegree(diamInch, zeroPitch);
+		var attackDeg = deg - zeroPitchDeg;
+		var zeroPitchRad = zeroPitchDeg * (float) Math.PI / 180.0f;
 		float induced = 0;
 		// Induced drag is skipped at or below 60 rpm, where the rpm² divisor would make it blow
 		// up.
 		if (Math.Abs(rpm) > 60) {
 			induced = f * 2 * 100000000 * 0.1f * propInducedDragAdjustment / (rpm * rpm * diamInch * diamInch) ;
 		}
-		var fp = f21;
+		var projRad = zeroPitchRad;
 		// With an inflow angle under 5 degrees, the blade angle is used for the projection
 		// instead.
-		if (Math.Abs(pd) < 5) {
-			fp = deg * (float) Math.PI / 180.0f;
+		if (Math.Abs(zeroPitchDeg) < 5) {
+			projRad = deg * (float) Math.PI / 180.0f;
 		}
-		var f3 = (float) Math.Sin(fp) * wing.computeLiftCoef(f2) * f;
-		var f4 = (float) Math.Cos(fp) * wing.computeDragCoef(f2) * f;
-		var f5 = f3 + f4;
+		var liftPart = (float) Math.Sin(projRad) * wing.computeLiftCoef(attackDeg) * f;
+		var dragPart = (float) Math.Cos(projRad) * wing.computeDragCoef(attackDeg) * f;
+		var force = liftPart + dragPart;
 
-		f5 += induced;
+		force += induced;
 		// Below 360 rpm with airflow over 1 m/s, the aerodynamic result is replaced by a
 		// windmilling term; example: deg 20 and 9 m/s give 2.1·20·9/90 = 4.2, negated to -4.2 for
 		// forward airspeed.
 		if (Math.Abs(rpm) <360 && Math.Abs(propSpeedMs) > 1)
 		{
-			f5 = 2.1f * deg * Math.Abs(propSpeedMs) / 90;
+			force = 2.1f * deg * Math.Abs(propSpeedMs) / 90;
 			if (propSpeedMs > 0) {
-				f5 = -f5;
+				force = -force;
 			}
 		}
 		// Reverse rotation flips the sign only below -360 rpm, leaving the windmilling case as it
 		// was set.
 		if (rpm < -360)
 		{
-			f5 = -f5;
+			force = -force;
 		}
-		f = f5;
-		float f6 = f / 4.4394f;
-		float f7 = diamInch / 2.0f;
-		f = f6 * (f7 / 12.0f);
+		float forceLb = force / 4.4394f;
+		float radiusInch = diamInch / 2.0f;
+		f = forceLb * (radiusInch / 12.0f);
 		if ((float.IsInfinity(f)))
 		{
 			f = 0.0f;
