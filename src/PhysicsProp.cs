@@ -1107,10 +1107,10 @@ public class PhysicsProp : PhysicsPart{
     }
 
     public virtual void applyTorqForce(){
-		Vector3 tPos; tPos = new Vector3();
-		Vector3 propTorqForce; propTorqForce = new Vector3();
-		Vector3 tPosOpposite; tPosOpposite = new Vector3();
-		Vector3 propTorqForceOpposite; propTorqForceOpposite = new Vector3();
+		Vector3 tPos = new Vector3();
+		Vector3 propTorqForce = new Vector3();
+		Vector3 tPosOpposite = new Vector3();
+		Vector3 propTorqForceOpposite = new Vector3();
 
 		float propRev = -1f;
 		if (propDirection == 1) {
@@ -1148,12 +1148,11 @@ public class PhysicsProp : PhysicsPart{
     
     public virtual void applyGyroPrecForces(float degSecLimit, float gyroForceMax)
     {
-        Vector3 gyroForce; gyroForce = new Vector3();
-        Vector3 gyroForceOpposite; gyroForceOpposite = new Vector3();
-        Vector3 gyroV; gyroV = new Vector3();
-        Vector3 gyroPosOpposite; gyroPosOpposite = new Vector3();
-        float gyroForceFact;
-        gyroForceFact = 0f;
+        Vector3 gyroForce = new Vector3();
+        Vector3 gyroForceOpposite = new Vector3();
+        Vector3 gyroV = new Vector3();
+        Vector3 gyroPosOpposite = new Vector3();
+        float gyroForceFact = 0f;
         float gyroForceFactMax = gyroForceMax * (propRPM / propMaxRPM);
         gyroForceFact = mctx.body.angularVelocity.z;
         gyroForceFact = (gyroForceFact / 3.1415926f * 180f); 
@@ -1211,11 +1210,11 @@ public class PhysicsProp : PhysicsPart{
 
     public virtual void applyStabForces()
     {
-        Vector3 gyroForce; gyroForce = new Vector3();
-        Vector3 gyroF; gyroF = new Vector3();
-        Vector3 gyroV; gyroV = new Vector3();
-        Vector3 gyroForceF; gyroForceF = new Vector3();
-        Vector3 gyroRot; gyroRot = new Vector3();
+        Vector3 gyroForce = new Vector3();
+        Vector3 gyroF = new Vector3();
+        Vector3 gyroV = new Vector3();
+        Vector3 gyroForceF = new Vector3();
+        Vector3 gyroRot = new Vector3();
 
         float dampHeli = Vector3.Angle(this.transform.InverseTransformDirection(Vector3.up), Vector3.up);
 
@@ -1335,12 +1334,11 @@ public class PhysicsProp : PhysicsPart{
 
     public virtual void applyGyroStabForces(float degSecLimit, float gyroForceMax)
     {
-        Vector3 gyroForce; gyroForce = new Vector3();
-        Vector3 gyroForceOpposite; gyroForceOpposite = new Vector3();
-        Vector3 gyroV; gyroV = new Vector3();
-        Vector3 gyroPosOpposite; gyroPosOpposite = new Vector3();
-        float gyroForceFact;
-        gyroForceFact = 0f;
+        Vector3 gyroForce = new Vector3();
+        Vector3 gyroForceOpposite = new Vector3();
+        Vector3 gyroV = new Vector3();
+        Vector3 gyroPosOpposite = new Vector3();
+        float gyroForceFact = 0f;
         float gyroForceFactMax = gyroForceMax * (propRPM / propMaxRPM);
 
 

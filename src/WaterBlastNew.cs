@@ -362,8 +362,7 @@ float trt= ctx.ctl.getAxis(tc);
 	maxVelocity=maxVelocity1*fps;
 	
 	if(mctx.getMType()==Context.M_BOAT){
-		float df;
-		df=mctx.getPropLevel()-mctx.getWaterLevel();
+		float df=mctx.getPropLevel()-mctx.getWaterLevel();
 		if(df>0){
 			float totalLvl=0.1f;
 			if (df > totalLvl) { df = totalLvl; }

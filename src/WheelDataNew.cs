@@ -106,8 +106,7 @@ public class WheelDataNew
             Debug.Log("============= transform t is null for " + mctx.model.transform.name + " Colliders");
             return -14;
         }
-        Transform t1;
-        t1 = findTransform(name, t);
+        Transform t1 = findTransform(name, t);
         if (t1 == null)
         {
             Debug.Log("============= transform t1 is null " + t.name + " " + name);

@@ -260,10 +260,8 @@ public class Wind {
   public Matrix4x4 rotXYZ(Matrix4x4 m, Vector3 vrot) {
     m = Matrix4x4.identity;
 
-    Vector3 p;
-    p = new Vector3();
-    Quaternion q;
-    q = new Quaternion();
+    Vector3 p = new Vector3();
+    Quaternion q = new Quaternion();
     Vector3 vscale = new Vector3(1, 1, 1);
     float oneDeg = 0.017453292f;
     q = Quaternion.Euler(vrot.x / oneDeg, 0, 0);
@@ -276,8 +274,7 @@ public class Wind {
 
   private Vector3 windVect11 = new Vector3(-10, -2, 0);
   public virtual void showWindArray(float x, float y, float z, float xStep, float zStep, int xInd, int zInd) {
-    Vector3 v1;
-    v1 = new Vector3();
+    Vector3 v1 = new Vector3();
     // The start is moved back by half the span. x=0, xStep 2, xInd 4 gives x=-4, -2, 0, 2. Counts
     // of zero or less sample nothing.
     x -= xStep * 0.5f * xInd;
