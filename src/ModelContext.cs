@@ -51,11 +51,11 @@ public class ModelContext : MonoBehaviour {
     /// <summary>
     /// Counts Update calls so the "fmodel" renderers are hidden again on the first frame only.
     /// </summary>
-    int i;
+    int updateCount;
     /// <summary>
     /// Incremented once per OnCollisionStay call that arrives before a crash has been flagged.
     /// </summary>
-    int k; // crash count
+    int crashCount;
 
     public GameItem getMyGameItem() {
         return myGA;
@@ -104,7 +104,7 @@ public class ModelContext : MonoBehaviour {
         ctx.modelObject = this.gameObject;
         // Field initialisers run before Awake, so the default of 120 gives a fixed step of 1/120
         // s, about 8.3 ms; carInit scales torque and roll forces by the same rate.
-        Time.fixedDeltaTime = 1.0f/(float)physicsFPS;
+        Time.fixedDeltaTime = 1.0f/physicsFPS;
         ctx.curItem = ctx.getModelGameItem(ctx.curModel);
         // A resource-table entry for the product wins; otherwise "params.txt" is fetched through
         // getFile. In both cases loadParams parses the lines before setParams reads them.
@@ -187,11 +187,11 @@ public class ModelContext : MonoBehaviour {
               // Renderer.materials returns this renderer's own instances, so reassigning each
               // shader by looking up its own name changes only this model's copies; any exception
               // is logged, not rethrown.
-              Material[] mType = mr.materials;
-              if(mType!=null) {
-                for(int i=0;i<mType.Length;i++){
-                  if(mType[i].shader!=null) {
-                     mType[i].shader = Shader.Find(mType[i].shader.name);
+              Material[] mats = mr.materials;
+              if(mats!=null) {
+                for(int i=0;i<mats.Length;i++){
+                  if(mats[i].shader!=null) {
+                     mats[i].shader = Shader.Find(mats[i].shader.name);
                   }
                 }
               }
@@ -211,8 +211,8 @@ public class ModelContext : MonoBehaviour {
         if (body.isKinematic) return; // controller use only
 
         setWind(ctx.wind); 
-        i++;
-        if(i==1) {
+        updateCount++;
+        if(updateCount==1) {
             hideGO(false, GameObject.Find("fmodel"));
         }
         if(mType==Context.M_CAR) {
@@ -272,7 +272,7 @@ public class ModelContext : MonoBehaviour {
       // Awake.
       if(ctx.crashFlag!=0)
          return;
-      k++;
+      crashCount++;
       for(int i = 0; i < collision.contacts.Length; i ++) {
          ContactPoint c = collision.contacts[i];
          // A crash is any contact where either collider is named "prop1". Setting ctx.crashFlag to
@@ -323,19 +323,19 @@ public class ModelContext : MonoBehaviour {
     /// "Wheel".
     /// </summary>
     void carInit() {
-      string model1 = "Wheel";
+      string wheelName = "Wheel";
       string LFwheelName = myGA.getParamVal("LFname");
       string RFwheelName = myGA.getParamVal("RFname");
       string LBwheelName = myGA.getParamVal("LBname");
       string RBwheelName = myGA.getParamVal("RBname");
       if(LFwheelName==null)
-          LFwheelName = model1;
+          LFwheelName = wheelName;
       if(RFwheelName==null)
-          RFwheelName = model1;
+          RFwheelName = wheelName;
       if(LBwheelName==null)
-          LBwheelName = model1;
+          LBwheelName = wheelName;
       if(RBwheelName==null)
-          RBwheelName = model1;
+          RBwheelName = wheelName;
       LFWheel = new WheelDataNew("LFWheel", LFwheelName, myGA);
       RFWheel = new WheelDataNew("RFWheel", RFwheelName, myGA);
       LBWheel = new WheelDataNew("LBWheel", LBwheelName, myGA);
@@ -403,9 +403,9 @@ public class ModelContext : MonoBehaviour {
       }
       // Scaled by 100/physicsFPS, so at 120 steps a maxTork of 100 becomes about 83.3 and a
       // roll-bar force of 15 becomes 12.5.
-      maxTork = maxTork*100f/(float)physicsFPS;
-      fRollBarForce = fRollBarForce*100f/(float)physicsFPS;
-      bRollBarForce  = bRollBarForce*100f/(float)physicsFPS;
+      maxTork = maxTork*100f/physicsFPS;
+      fRollBarForce = fRollBarForce*100f/physicsFPS;
+      bRollBarForce  = bRollBarForce*100f/physicsFPS;
 
       // Lower skills get less steering: from the default 45 degrees, skill 1 gives 18 and skill 2
       // gives 31.5. extraSteerAngle is not scaled.
@@ -453,7 +453,6 @@ public class ModelContext : MonoBehaviour {
         // A failed carInit leaves carComplete negative, so every later step returns here.
         if(carComplete<0)
           return;
-        float factor = 0;
         if(ctx==null)
            return;
         if(ctx.ctl==null)
@@ -510,11 +509,11 @@ public class ModelContext : MonoBehaviour {
          factor1 = 0;
 
       // Maps the pedal range -1 to 1 onto 0 to 1 before it reaches setTargetSpeed.
-      float weel = (pedal+1)*0.5f;
-      LFWheel.setTargetSpeed(weel, maxSpeed, deltaSpeed, maxTork*frontCoef*factor, groundSpeed);
-      RFWheel.setTargetSpeed(weel,  maxSpeed, deltaSpeed, maxTork*frontCoef*factor1, groundSpeed);
-      LBWheel.setTargetSpeed(weel, maxSpeed, deltaSpeed, maxTork*backCoef*factor, groundSpeed);
-      RBWheel.setTargetSpeed(weel, maxSpeed, deltaSpeed, maxTork*backCoef*factor1, groundSpeed);
+      float pedalPos = (pedal+1)*0.5f;
+      LFWheel.setTargetSpeed(pedalPos, maxSpeed, deltaSpeed, maxTork*frontCoef*factor, groundSpeed);
+      RFWheel.setTargetSpeed(pedalPos,  maxSpeed, deltaSpeed, maxTork*frontCoef*factor1, groundSpeed);
+      LBWheel.setTargetSpeed(pedalPos, maxSpeed, deltaSpeed, maxTork*backCoef*factor, groundSpeed);
+      RBWheel.setTargetSpeed(pedalPos, maxSpeed, deltaSpeed, maxTork*backCoef*factor1, groundSpeed);
     }
 
 
