@@ -29,7 +29,7 @@ public class Controller : MonoBehaviour {
 
 	public float expo = -0.25f;
 	private bool transModel;
-	private int j;
+	private int updateCount;
 
 	private ModelControl mc;
 
@@ -157,7 +157,7 @@ public class Controller : MonoBehaviour {
 	}
 
 	void Update () {
-		j ++;
+		updateCount ++;
 
 		if (ctx == null) {
 			return;
@@ -178,7 +178,7 @@ public class Controller : MonoBehaviour {
 		setJoystickParams();
 
 		if(mogaConnected == 0.0f) {
-			if(j < 60) {
+			if(updateCount < 60) {
 				if (MogaInput.GetControllerState () == MogaInput.ControllerState.CONTROLLER_STATE_CONNECTED) {
 					thrStartVal = 0f;
 					setJoystickParams();

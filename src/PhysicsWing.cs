@@ -125,7 +125,7 @@ public class PhysicsWing : PhysicsPart
   float s1, attackAngle;
   Airfoil af = new Airfoil();
   int k;
-  int i;
+  int stepCount;
   float oneDeg = 0.017453292f;
   float variableLiftCoef1 = 1;
   float variableDragCoef1 = 1;
@@ -825,7 +825,7 @@ public class PhysicsWing : PhysicsPart
 
     if (isDummy) return; // liftsurfaces are only for the main model!
 
-    i = i + 1;
+    stepCount = stepCount + 1;
     propObject = GameObject.Find(propObjectName);
     if (propObject != null)
     {
@@ -981,7 +981,7 @@ public class PhysicsWing : PhysicsPart
     {
       Debug.Log("attackAngle=" + attackAngle
                   + " alfa90=" + alfa90
-                  + "     " + i
+                  + "     " + stepCount
                   );
     }
 

@@ -12,7 +12,7 @@ using System;
 // Using Fluid Controller.
 public class Propeller1 : MonoBehaviour {
 
-    int i;
+    int stepCount;
     public int channel = 3; // throttle
     public bool reverse;  // true if reverse
     public Vector3 liftVect = new Vector3(0f, 1.0f, 0f);
@@ -101,7 +101,7 @@ public class Propeller1 : MonoBehaviour {
            return;
        if(mctx==null)
            return;
-       i++;
+       stepCount++;
        f = ctx.ctl.getAxis(channel);
        if(reverse) {
           f = f*(-1);
