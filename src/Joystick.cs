@@ -92,7 +92,7 @@ public class Joystick : MonoBehaviour
         guiCenter.x = transform.position.x * Screen.width;   // Screen-Coordinate to Guisize
         guiCenter.y = transform.position.y * Screen.height;  // Screen-Coordinate to Guisize
 
-        transform.position = (Vector3)transform.position * 0;  // Setting [x,y] = [0,0]
+        transform.position = transform.position * 0;  // Setting [x,y] = [0,0]
 
         ctx = Context.getContext();
         diagSize = getDiagSize();

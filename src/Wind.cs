@@ -102,7 +102,7 @@ public class Wind {
     if (ws.winDef == null) return zeroVect;
     try {
       windRot = Matrix4x4.identity;
-      windRot = rotXYZ(windRot, new Vector3(0, 0.017453292f * windDir, 0));
+      windRot = rotXYZ(windRot, new Vector3(0, oneDeg * windDir, 0));
 
       Vector3 currPos = new Vector3(pos.x, pos.y, pos.z);
       currPos = windRot.inverse.MultiplyPoint(currPos);
@@ -263,7 +263,6 @@ public class Wind {
     Vector3 p = new Vector3();
     Quaternion q = new Quaternion();
     Vector3 vscale = new Vector3(1, 1, 1);
-    float oneDeg = 0.017453292f;
     q = Quaternion.Euler(vrot.x / oneDeg, 0, 0);
     q *= Quaternion.Euler(0, vrot.y / oneDeg, 0);
     q *= Quaternion.Euler(0, 0, vrot.z / oneDeg);
