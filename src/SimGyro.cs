@@ -36,7 +36,7 @@ public class SimGyro : SimPart
 	{
 		if (channel == 1)
 		{
-			if (this.reverseDirection == 0.0f) {
+			if (reverseDirection == 0.0f) {
 				return controlSignal;
 			}
 			return -controlSignal;
@@ -51,29 +51,29 @@ public class SimGyro : SimPart
     {
         if (debug == 1f)
         {
-            Debug.Log("SimGyro: findControllingPart:  name=" + this.name + " inputName,Type=" + this.input1Name + " " + this.input1Type);
+            Debug.Log("SimGyro: findControllingPart:  name=" + name + " inputName,Type=" + input1Name + " " + input1Type);
         }
         if (parts == null)
         {
             return;
         }
-        for (var i = 0; i < parts.Length; i++)
+        for (int i = 0; i < parts.Length; i++)
         {
             if (debug == 1f)
             {
                 Debug.Log("cpart name=" + parts[i].name + " type=" + parts[i].type);
             }
-            if (parts[i].name == this.input1Name && parts[i].type == this.input1Type)
+            if (parts[i].name == input1Name && parts[i].type == input1Type)
             {
-                this.controllingPart1 = parts[i];
+                controllingPart1 = parts[i];
                 if (debug == 1f)
                 {
                     Debug.Log("FOUND cpart name=" + parts[i].name + " type=" + parts[i].type);
                 }
             }
-            if (parts[i].name == this.input2Name && parts[i].type == this.input2Type)
+            if (parts[i].name == input2Name && parts[i].type == input2Type)
             {
-                this.controllingPart2 = parts[i];
+                controllingPart2 = parts[i];
             }
         }
     }
@@ -86,40 +86,40 @@ public class SimGyro : SimPart
 	{
 		if (controllingPart1 != null)
 		{
-			this.controlData1 = this.controllingPart1.getControlData(this.input1Chanel);
+			controlData1 = controllingPart1.getControlData(input1Chanel);
 		}
-		if (this.controllingPart2 != null)
+		if (controllingPart2 != null)
 		{
-			this.controlData2 = this.controllingPart2.getControlData(this.input2Chanel);
+			controlData2 = controllingPart2.getControlData(input2Chanel);
 		}
-		if (this.gyroAxisVal == 0.0f)
+		if (gyroAxisVal == 0.0f)
 		{
-			this.controlSignal = this.gyroX.updateGyroAxis(softwareVersion, dt, this.controlData1, this.mctx.localAngularVelocity.x, this.resolutionMinRotationsPerSec * pi2, this.resolutionMaxRotationsPerSec * pi2, this.headingHoldMaxRotationsPerSec* pi2, this.headingHoldRangeDegree * pi2/360, this.gyroControlGain, this.gyroRateGain, this.gyroHeadingHoldGain, this.enableControlMix, this.enableHeadingHoldMix);
+			controlSignal = gyroX.updateGyroAxis(softwareVersion, dt, controlData1, mctx.localAngularVelocity.x, resolutionMinRotationsPerSec * pi2, resolutionMaxRotationsPerSec * pi2, headingHoldMaxRotationsPerSec* pi2, headingHoldRangeDegree * pi2/360, gyroControlGain, gyroRateGain, gyroHeadingHoldGain, enableControlMix, enableHeadingHoldMix);
 		}
-		if (this.gyroAxisVal == 1.0f)
+		if (gyroAxisVal == 1.0f)
 		{
 			// The Y angular velocity is negated before it goes to the gyro, while X and Z are
 			// passed unchanged.
-			this.controlSignal = this.gyroY.updateGyroAxis(softwareVersion, dt, this.controlData1, -this.mctx.localAngularVelocity.y, this.resolutionMinRotationsPerSec * pi2, this.resolutionMaxRotationsPerSec * pi2, this.headingHoldMaxRotationsPerSec* pi2, this.headingHoldRangeDegree * pi2/360, this.gyroControlGain, this.gyroRateGain, this.gyroHeadingHoldGain, this.enableControlMix, this.enableHeadingHoldMix);
+			controlSignal = gyroY.updateGyroAxis(softwareVersion, dt, controlData1, -mctx.localAngularVelocity.y, resolutionMinRotationsPerSec * pi2, resolutionMaxRotationsPerSec * pi2, headingHoldMaxRotationsPerSec* pi2, headingHoldRangeDegree * pi2/360, gyroControlGain, gyroRateGain, gyroHeadingHoldGain, enableControlMix, enableHeadingHoldMix);
 		}
-		if (this.gyroAxisVal == 2.0f)
+		if (gyroAxisVal == 2.0f)
 		{
-			this.controlSignal = this.gyroZ.updateGyroAxis(softwareVersion, dt, this.controlData1, this.mctx.localAngularVelocity.z, this.resolutionMinRotationsPerSec * pi2, this.resolutionMaxRotationsPerSec * pi2, this.headingHoldMaxRotationsPerSec* pi2, this.headingHoldRangeDegree * pi2/360, this.gyroControlGain, this.gyroRateGain, this.gyroHeadingHoldGain, this.enableControlMix, this.enableHeadingHoldMix);
+			controlSignal = gyroZ.updateGyroAxis(softwareVersion, dt, controlData1, mctx.localAngularVelocity.z, resolutionMinRotationsPerSec * pi2, resolutionMaxRotationsPerSec * pi2, headingHoldMaxRotationsPerSec* pi2, headingHoldRangeDegree * pi2/360, gyroControlGain, gyroRateGain, gyroHeadingHoldGain, enableControlMix, enableHeadingHoldMix);
 		}
 		// The clamp runs after the update, so controlSignal stays within -1..1 whatever gain
 		// settings were used.
-		if (this.controlSignal > 1.0f)
+		if (controlSignal > 1.0f)
 		{
-			this.controlSignal = 1.0f;
+			controlSignal = 1.0f;
 		}
-		if (this.controlSignal < -1.0f)
+		if (controlSignal < -1.0f)
 		{
-			this.controlSignal = -1.0f;
+			controlSignal = -1.0f;
 		}
 		if (debug == 1f)
 		{
 			var str = string.Empty;
-			if (this.controllingPart1 != null)
+			if (controllingPart1 != null)
 			{
 				str = "Found:";
 			}
@@ -127,23 +127,7 @@ public class SimGyro : SimPart
 			{
 				str = "Not Found:";
 			}
-			Debug.Log(string.Concat(new string[]
-			{
-				"gyro ",
-				this.name,
-				" input=",
-				this.controlData1.ToString(),
-				" output: ",
-				this.controlSignal.ToString(),
-				" Input: ",
-				str,
-				" ",
-				this.input1Name,
-				" ",
-				this.input1Type,
-				" ",
-				this.gyroAxisVal.ToString()
-			}));
+			Debug.Log("gyro " + name + " input=" + controlData1 + " output: " + controlSignal + " Input: " + str + " " + input1Name + " " + input1Type + " " + gyroAxisVal);
 		}
 	}
 	private AxisGyro gyroX = new AxisGyro("X-Axis");
@@ -189,42 +173,42 @@ public class SimGyro : SimPart
 	public new void Start()
 	{
 		base.Start();
-		this.input1Chanel = this.pr.getParamNum(this.input1Chanel, "input1Chanel");
-		this.input1Name = this.pr.getParamVal(this.input1Name, "input1Name");
-		this.input1Type = this.pr.getParamVal(this.input1Type, "input1Type");
-		this.input2Chanel = this.pr.getParamNum(this.input2Chanel, "input2Chanel");
-		this.input2Name = this.pr.getParamVal(this.input2Name, "input2Name");
-		this.input2Type = this.pr.getParamVal(this.input2Type, "input2Type");
-		this.resolutionMaxRotationsPerSec = this.pr.getParamNum(this.resolutionMaxRotationsPerSec, "resolutionMaxRotationsPerSec");
-		this.resolutionMinRotationsPerSec = this.pr.getParamNum(this.resolutionMinRotationsPerSec, "resolutionMinRotationsPerSec");
-		this.headingHoldMaxRotationsPerSec = this.pr.getParamNum(this.headingHoldMaxRotationsPerSec, "headingHoldMaxRotationsPerSec");
-		this.headingHoldRangeDegree = this.pr.getParamNum(this.headingHoldRangeDegree, "headingHoldRangeDegree");
-		this.gyroControlGain = this.pr.getParamNum(this.gyroControlGain, "gyroControlGain");
-		this.gyroRateGain = this.pr.getParamNum(this.gyroRateGain, "gyroRateGain");
-		this.gyroHeadingHoldGain = this.pr.getParamNum(this.gyroHeadingHoldGain, "gyroHeadingHoldGain");
-		this.enableControlMix = this.pr.getParamNum(this.enableControlMix, "enableControlMix");
-		this.enableHeadingHoldMix = this.pr.getParamNum(this.enableHeadingHoldMix, "enableHeadingHoldMix");
-		this.gyroAxis = this.pr.getParamVal(this.gyroAxis, "gyroAxis");
-		this.reverseDirection = this.pr.getParamNum(this.reverseDirection, "reverseDirection");
-		this.softwareVersion = this.pr.getParamNum(this.softwareVersion, "softwareVersion");
+		input1Chanel = pr.getParamNum(input1Chanel, "input1Chanel");
+		input1Name = pr.getParamVal(input1Name, "input1Name");
+		input1Type = pr.getParamVal(input1Type, "input1Type");
+		input2Chanel = pr.getParamNum(input2Chanel, "input2Chanel");
+		input2Name = pr.getParamVal(input2Name, "input2Name");
+		input2Type = pr.getParamVal(input2Type, "input2Type");
+		resolutionMaxRotationsPerSec = pr.getParamNum(resolutionMaxRotationsPerSec, "resolutionMaxRotationsPerSec");
+		resolutionMinRotationsPerSec = pr.getParamNum(resolutionMinRotationsPerSec, "resolutionMinRotationsPerSec");
+		headingHoldMaxRotationsPerSec = pr.getParamNum(headingHoldMaxRotationsPerSec, "headingHoldMaxRotationsPerSec");
+		headingHoldRangeDegree = pr.getParamNum(headingHoldRangeDegree, "headingHoldRangeDegree");
+		gyroControlGain = pr.getParamNum(gyroControlGain, "gyroControlGain");
+		gyroRateGain = pr.getParamNum(gyroRateGain, "gyroRateGain");
+		gyroHeadingHoldGain = pr.getParamNum(gyroHeadingHoldGain, "gyroHeadingHoldGain");
+		enableControlMix = pr.getParamNum(enableControlMix, "enableControlMix");
+		enableHeadingHoldMix = pr.getParamNum(enableHeadingHoldMix, "enableHeadingHoldMix");
+		gyroAxis = pr.getParamVal(gyroAxis, "gyroAxis");
+		reverseDirection = pr.getParamNum(reverseDirection, "reverseDirection");
+		softwareVersion = pr.getParamNum(softwareVersion, "softwareVersion");
 
 
-		if (this.gyroAxis == "x" || this.gyroAxis == "X")
+		if (gyroAxis == "x" || gyroAxis == "X")
 		{
-			this.gyroAxisVal = 0f;
+			gyroAxisVal = 0f;
 		}
-		if (this.gyroAxis == "y" || this.gyroAxis == "Y")
+		if (gyroAxis == "y" || gyroAxis == "Y")
 		{
-			this.gyroAxisVal = 1f;
+			gyroAxisVal = 1f;
 		}
-		if (this.gyroAxis == "z" || this.gyroAxis == "Z")
+		if (gyroAxis == "z" || gyroAxis == "Z")
 		{
-			this.gyroAxisVal = 2f;
+			gyroAxisVal = 2f;
 		}
 		// Any softwareVersion other than 1 or 2 falls back to 1, so updateGyroAxis only ever
 		// receives those two values.
-		if (this.softwareVersion != 1 && this.softwareVersion != 2) {
-			this.softwareVersion = 1;
+		if (softwareVersion != 1 && softwareVersion != 2) {
+			softwareVersion = 1;
 		}
     }
 }
