@@ -34,7 +34,7 @@ public class Propeller1 : MonoBehaviour {
     ModelContext mctx; // main model
     public float angle;     // servo angle for deflector, rotor, reverse etc
     public float thrust;   
-    float f;
+    float throttle;
     Vector3 localLiftVect;
     public Vector3 worldLiftVect;
     Vector3 localLiftPos;
@@ -102,40 +102,40 @@ public class Propeller1 : MonoBehaviour {
        if(mctx==null)
            return;
        stepCount++;
-       f = ctx.ctl.getAxis(channel);
+       throttle = ctx.ctl.getAxis(channel);
        if(reverse) {
-          f = f*(-1);
+          throttle = throttle*(-1);
        }
        // The axis range -1 to 1 becomes 0 to 2 here and is halved below, so the throttle runs from
        // 0 to 1.
-       f = 1f + f;
+       throttle = 1f + throttle;
        worldLiftPos =  transform.TransformPoint(localLiftPos);
        mctx.setPropLevel(worldLiftPos.y);
        if(mctx.getMType()==Context.M_BOAT) {
-         // A positive depth means the propeller is above the surface. At 0.05 m above, f is
-         // halved; at 0.1 m or more it is zero; at or below the surface, f is unchanged.
+         // A positive depth means the propeller is above the surface. At 0.05 m above, throttle is
+         // halved; at 0.1 m or more it is zero; at or below the surface, it is unchanged.
          float depth = worldLiftPos.y-waterLevel; // m
          if(depth>0) { // has water
             float maxDepth = 0.1f; 
             if(depth>maxDepth)
                depth = maxDepth;
             depth = 1f - depth/maxDepth; 
-            f = f*depth;
+            throttle = throttle*depth;
          }
        }
        if(ctx.crashFlag>0)
-          f = 0;
+          throttle = 0;
        // rpm is the final throttle after the water and crash cuts; the sound pitch and PropRender
        // read it.
-       mctx.rpm = f/2f;
-       f = f/2f;
+       mctx.rpm = throttle/2f;
+       throttle = throttle/2f;
           speedVect = mctx.body.velocity;
           localSpeedVect = transform.InverseTransformDirection(speedVect); 
           speedMS = speedVect.magnitude;
           speedY = Math.Abs(localSpeedVect.y);
-          optSpeed1 = optSpeed*f;
-          maxSpeed1 = maxSpeed*f;
-          // Both speed limits scale with throttle, so at f 0 they are zero and the multiply below
+          optSpeed1 = optSpeed*throttle;
+          maxSpeed1 = maxSpeed*throttle;
+          // Both speed limits scale with throttle, so at throttle 0 they are zero and the multiply below
           // leaves zero thrust.
           if(speedY>2*maxSpeed1)
              speedY = 2*maxSpeed1;
@@ -159,7 +159,7 @@ public class Propeller1 : MonoBehaviour {
              }
              thrust = -thrust*0.5f;
           }
-          thrust = thrust*f;
+          thrust = thrust*throttle;
           localLiftVect = liftVect.normalized;
           localLiftVect = localLiftVect*thrust;
           worldLiftPos = transform.TransformPoint(localLiftPos);
