@@ -291,8 +291,7 @@ public class Controller : MonoBehaviour {
 		}
 
 		float f = 0.0f;
-		int indCh = 0;
-		indCh = ind;
+		int indCh = ind;
 		if(ctx.controlMode == 1) {
 			if(ind == 1) indCh = 1;// aileron
 			if(ind == 2) indCh = 3;// throttle

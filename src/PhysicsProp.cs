@@ -801,7 +801,6 @@ public class PhysicsProp : PhysicsPart{
 			float contrl = (throtControl + 1)* 0.5f;
 
 			propRPM = propMaxRPM*contrl;
-			propRPM = propMaxRPM*contrl;
 			propRPM = getTransEngineCoef() * propRPM;
 			return;
 		}

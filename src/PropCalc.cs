@@ -125,7 +125,7 @@ public class PropCalc
 		{
 			f = -f;
 		}
-		if ((float.IsInfinity(f)))
+		if (float.IsInfinity(f))
 		{
 			f = 0.0f;
 		}
@@ -176,7 +176,7 @@ public class PropCalc
 		float forceLb = force / 4.4394f;
 		float radiusInch = diamInch / 2.0f;
 		f = forceLb * (radiusInch / 12.0f);
-		if ((float.IsInfinity(f)))
+		if (float.IsInfinity(f))
 		{
 			f = 0.0f;
 		}

@@ -488,7 +488,7 @@ public class SimReceiver : SimPart
 
             // xPID is also used by hover for rudder with other gains, so its gains are rewritten
             // here before this use.
-            xPID.iGain = 0; ;
+            xPID.iGain = 0;
             xPID.dGain = 0.1f;
             xPID.pGain = 0.009f;
 
@@ -507,7 +507,7 @@ public class SimReceiver : SimPart
             // Negative angles also pass this test, since the comparison is signed.
             if (xax < 45 && xax2 < 45)
             {
-                xPID.iGain = 0; ;
+                xPID.iGain = 0;
                 xPID.dGain = 0.2f;
                 xPID.pGain = 0.1f;
 
@@ -826,7 +826,7 @@ public class SimReceiver : SimPart
 
             // These gains replace any left by the plane path or setPIDGain, since the PIDs are
             // shared.
-            xPID.iGain = 0; ;
+            xPID.iGain = 0;
             xPID.dGain = 0.1f;
             xPID.pGain = 0.009f;
 

@@ -307,7 +307,7 @@ public class WaterBlastNew : MonoBehaviour{
 
     float outAlpha = 1f;
 
-    Gradient grad = new Gradient();;
+    Gradient grad = new Gradient();
     Color st=new Color(wStartColor[n].x, wStartColor[n].y, wStartColor[n].z);
     Color ed=new Color(wEndColor[n].x, wEndColor[n].y, wEndColor[n].z);
     grad.SetKeys(new GradientColorKey[] { new GradientColorKey(st, 0.0f), new GradientColorKey(ed, 1.0f) }, new GradientAlphaKey[] { new GradientAlphaKey(wStartAlpha[n], 0.0f), new GradientAlphaKey(wEndAlpha[n], 1.0f) } );

@@ -349,7 +349,7 @@ public class WheelDataNew
         uw.axisTorque = t1 * tork;
         if (pedal < idlea)
         {
-            uw.axisBrake = maxTork * ((idlea - pedal) / idlea); ;
+            uw.axisBrake = maxTork * ((idlea - pedal) / idlea);
         }
         else
         {
