@@ -539,13 +539,13 @@ public class LevelMenu : MonoBehaviour
 			idleupLabel = "IdUp";
 			ss3 = "Sm";
 		}
-		string erer = ss3 + ":Off";
+		string smokeLabel = ss3 + ":Off";
 		if (mc.smokeFlag >= 0)
 		{
 			if (mc.smokeFlag == 1)
-				erer = ss3 + ":1";
+				smokeLabel = ss3 + ":1";
 			if (mc.smokeFlag == 2)
-				erer = ss3 + ":2";
+				smokeLabel = ss3 + ":2";
 		}
 
 		if (ctx.throttleHold == 1)
@@ -598,7 +598,7 @@ public class LevelMenu : MonoBehaviour
 				if (go.name == "bl5")
 					go.GetComponentInChildren<Text>(true).text = idleupLabel;
 				if (go.name == "bl6")
-					go.GetComponentInChildren<Text>(true).text = erer;
+					go.GetComponentInChildren<Text>(true).text = smokeLabel;
 
 			}
 			else
@@ -608,7 +608,7 @@ public class LevelMenu : MonoBehaviour
 				if (go.name == "br2")
 					go.GetComponentInChildren<Text>().text = idleupLabel;
 				if (go.name == "br3")
-					go.GetComponentInChildren<Text>().text = erer;
+					go.GetComponentInChildren<Text>().text = smokeLabel;
 			}
 		}
 	}
@@ -764,7 +764,7 @@ public class LevelMenu : MonoBehaviour
 			uim.goList.Add(ui.CreateButton(uim.getVRect(3, 1), "br3", "", delegate ()
 			{
 				mc.smokeFlag++;
-				if ((float)mc.smokeFlag > 2)
+				if (mc.smokeFlag > 2)
 					mc.smokeFlag = 0;
 				if (mc.smokeFlag == 1)
 					mc.smoke1System.Play();
@@ -913,7 +913,7 @@ public class LevelMenu : MonoBehaviour
 			uim.goList.Add(ui.CreateButton(uim.getVRect(6, 0), "bl6", "", delegate ()
 			{
 				mc.smokeFlag++;
-				if ((float)mc.smokeFlag > 2)
+				if (mc.smokeFlag > 2)
 					mc.smokeFlag = 0;
 				if (mc.smokeFlag == 1)
 					mc.smoke1System.Play();
@@ -1284,28 +1284,28 @@ public class LevelMenu : MonoBehaviour
 
 	void updateRecButton(UIMenu uim)
 	{
-		GameObject butIm = uim.goList[0];
-		Button but3 = butIm.transform.GetChild(0).gameObject.GetComponent<Button>();
-		Text text1 = but3.GetComponentInChildren<Text>();
+		GameObject recObj = uim.goList[0];
+		Button button = recObj.transform.GetChild(0).gameObject.GetComponent<Button>();
+		Text label = button.GetComponentInChildren<Text>();
 		if (ctx.isRecording > 0)
 		{
 			if (recColor == default(Color))
 			{
-				recColor = but3.GetComponent<Image>().color;
-				recTextColor = text1.color;
+				recColor = button.GetComponent<Image>().color;
+				recTextColor = label.color;
 			}
 			else
 			{
-				but3.GetComponent<Image>().color = new Color(1.0f, 0, 0, recColor.a);
-				text1.color = Color.red;
+				button.GetComponent<Image>().color = new Color(1.0f, 0, 0, recColor.a);
+				label.color = Color.red;
 			}
 		}
 		if (ctx.isRecording == 0)
 		{
 			if (recColor != default(Color))
 			{
-				but3.GetComponent<Image>().color = recColor;
-				text1.color = recTextColor;
+				button.GetComponent<Image>().color = recColor;
+				label.color = recTextColor;
 			}
 		}
 	}
@@ -1363,8 +1363,7 @@ public class LevelMenu : MonoBehaviour
 
 	private GUIStyle getLabelStyle()
 	{
-		GUIStyle labelStyle = default(GUIStyle);
-		labelStyle = new GUIStyle(GUI.skin.GetStyle("Label"));
+		GUIStyle labelStyle = new GUIStyle(GUI.skin.GetStyle("Label"));
 
 		labelStyle.normal.textColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 		labelStyle.hover.textColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
@@ -1467,34 +1466,34 @@ public class LevelMenu : MonoBehaviour
 		{
 			if (go.name == "slider1")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				levelCoef = s2.value * 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				levelCoef = slider.value * 100;
 			}
 			if (go.name == "slider2")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				stopCoef = s2.value * 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				stopCoef = slider.value * 100;
 			}
 			if (go.name == "slider3")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				cyclicGyroCoef = s2.value * 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				cyclicGyroCoef = slider.value * 100;
 			}
 
 			if (go.name == "level")
 			{
-				Text t5 = go.transform.GetChild(0).gameObject.GetComponent<Text>();
-				t5.text = "Auto Level : " + (int)levelCoef;
+				Text label = go.transform.GetChild(0).gameObject.GetComponent<Text>();
+				label.text = "Auto Level : " + (int)levelCoef;
 			}
 			if (go.name == "stop")
 			{
-				Text t5 = go.transform.GetChild(0).gameObject.GetComponent<Text>();
-				t5.text = "Auto Stop : " + (int)stopCoef;
+				Text label = go.transform.GetChild(0).gameObject.GetComponent<Text>();
+				label.text = "Auto Stop : " + (int)stopCoef;
 			}
 			if (go.name == "gyro")
 			{
-				Text t5 = go.transform.GetChild(0).gameObject.GetComponent<Text>();
-				t5.text = "3D Gyro : " + (int)cyclicGyroCoef;
+				Text label = go.transform.GetChild(0).gameObject.GetComponent<Text>();
+				label.text = "3D Gyro : " + (int)cyclicGyroCoef;
 			}
 		}
 	}
@@ -1505,29 +1504,29 @@ public class LevelMenu : MonoBehaviour
 		{
 			if (go.name == "slider1")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				s2.value = f1 / 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				slider.value = f1 / 100;
 			}
 			if (go.name == "slider2")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				s2.value = f2 / 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				slider.value = f2 / 100;
 			}
 			if (go.name == "slider3")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				s2.value = f3 / 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				slider.value = f3 / 100;
 			}
 			if (go.name == "ah")
 			{
-				Button b2 = go.GetComponentInChildren<Button>();
-				string s3 = "Auto Height:";
+				Button button = go.GetComponentInChildren<Button>();
+				string title = "Auto Height:";
 				string ahs = "";
 				if (autoHeight == 0)
-					ahs = s3 + " Off";
+					ahs = title + " Off";
 				else
-					ahs = s3 + " On";
-				b2.GetComponentInChildren<Text>().text = ahs;
+					ahs = title + " On";
+				button.GetComponentInChildren<Text>().text = ahs;
 			}
 		}
 	}
@@ -1694,54 +1693,54 @@ public class LevelMenu : MonoBehaviour
 		{
 			if (go.name == "slider1")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				autoAileronCoef = s2.value * 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				autoAileronCoef = slider.value * 100;
 			}
 			if (go.name == "slider2")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				autoElevatorCoef = s2.value * 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				autoElevatorCoef = slider.value * 100;
 			}
 			if (go.name == "slider3")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				planeHoverCoef = s2.value * 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				planeHoverCoef = slider.value * 100;
 			}
 			if (go.name == "slider4")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				propDampingCoef = s2.value * 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				propDampingCoef = slider.value * 100;
 			}
 			if (go.name == "slider5")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				cyclicGyroCoef = s2.value * 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				cyclicGyroCoef = slider.value * 100;
 			}
 
 			if (go.name == "text1")
 			{
-				Text t5 = go.transform.GetChild(0).gameObject.GetComponent<Text>();
-				t5.text = "Auto Ailerons: " + (int)autoAileronCoef;
+				Text label = go.transform.GetChild(0).gameObject.GetComponent<Text>();
+				label.text = "Auto Ailerons: " + (int)autoAileronCoef;
 			}
 			if (go.name == "text2")
 			{
-				Text t5 = go.transform.GetChild(0).gameObject.GetComponent<Text>();
-				t5.text = "Auto Elevator: " + (int)autoElevatorCoef;
+				Text label = go.transform.GetChild(0).gameObject.GetComponent<Text>();
+				label.text = "Auto Elevator: " + (int)autoElevatorCoef;
 			}
 			if (go.name == "text3")
 			{
-				Text t5 = go.transform.GetChild(0).gameObject.GetComponent<Text>();
-				t5.text = "Auto Hover : " + (int)planeHoverCoef;
+				Text label = go.transform.GetChild(0).gameObject.GetComponent<Text>();
+				label.text = "Auto Hover : " + (int)planeHoverCoef;
 			}
 			if (go.name == "text4")
 			{
-				Text t5 = go.transform.GetChild(0).gameObject.GetComponent<Text>();
-				t5.text = "Prop Damping: " + (int)propDampingCoef;
+				Text label = go.transform.GetChild(0).gameObject.GetComponent<Text>();
+				label.text = "Prop Damping: " + (int)propDampingCoef;
 			}
 			if (go.name == "text5")
 			{
-				Text t5 = go.transform.GetChild(0).gameObject.GetComponent<Text>();
-				t5.text = "3D Gyro: " + (int)cyclicGyroCoef;
+				Text label = go.transform.GetChild(0).gameObject.GetComponent<Text>();
+				label.text = "3D Gyro: " + (int)cyclicGyroCoef;
 			}
 		}
 	}
@@ -1752,28 +1751,28 @@ public class LevelMenu : MonoBehaviour
 		{
 			if (go.name == "slider1")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				s2.value = f1 / 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				slider.value = f1 / 100;
 			}
 			if (go.name == "slider2")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				s2.value = f2 / 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				slider.value = f2 / 100;
 			}
 			if (go.name == "slider3")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				s2.value = f3 / 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				slider.value = f3 / 100;
 			}
 			if (go.name == "slider4")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				s2.value = f4 / 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				slider.value = f4 / 100;
 			}
 			if (go.name == "slider5")
 			{
-				Slider s2 = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
-				s2.value = f5 / 100;
+				Slider slider = go.transform.GetChild(0).gameObject.GetComponent<Slider>();
+				slider.value = f5 / 100;
 			}
 		}
 	}
