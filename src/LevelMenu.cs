@@ -338,9 +338,9 @@ public class LevelMenu : MonoBehaviour
 	{
 		showCtlHelpCheck();
 
-		string ss1 = "Gear";
-		string ss2 = "Flaps";
-		string ss3 = "Smoke";
+		string gearName = "Gear";
+		string flapsName = "Flaps";
+		string smokeName = "Smoke";
 		string ssticks = "";
 		string camLabel = "123";
 		string helpLabel = "";
@@ -512,8 +512,8 @@ public class LevelMenu : MonoBehaviour
 
 
 
-		string throttleLabel = ss1;
-		string idleupLabel = ss2;
+		string throttleLabel = gearName;
+		string idleupLabel = flapsName;
 
 
 		if (ctx.model == null)
@@ -531,21 +531,21 @@ public class LevelMenu : MonoBehaviour
 		{
 			throttleLabel = "Gr";
 			idleupLabel = "Fl";
-			ss3 = "Sm";
+			smokeName = "Sm";
 		}
 		else if (mc.transHeliSwitch == 1)
 		{
 			throttleLabel = "THld";
 			idleupLabel = "IdUp";
-			ss3 = "Sm";
+			smokeName = "Sm";
 		}
-		string smokeLabel = ss3 + ":Off";
+		string smokeLabel = smokeName + ":Off";
 		if (mc.smokeFlag >= 0)
 		{
 			if (mc.smokeFlag == 1)
-				smokeLabel = ss3 + ":1";
+				smokeLabel = smokeName + ":1";
 			if (mc.smokeFlag == 2)
-				smokeLabel = ss3 + ":2";
+				smokeLabel = smokeName + ":2";
 		}
 
 		if (ctx.throttleHold == 1)
