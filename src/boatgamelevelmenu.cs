@@ -145,12 +145,12 @@ public class BoatGameLevelMenu : MonoBehaviour
 		
 		if(start==2)
 		{
-			string sss=string.Empty;
-			string rrr=" - Reset for new run.";
+			string bestText=string.Empty;
+			string resetText=" - Reset for new run.";
 			
-			if(bestTime != 999) { sss=" Best time="+bestTime.ToString("0.00"); }
+			if(bestTime != 999) { bestText=" Best time="+bestTime.ToString("0.00"); }
 			
-			GUI.Label(new Rect(getX(0.35f), getY(0.70f),  getX(0.40f), getY(0.10f)),"Your time="+lapTime.ToString("0.00")+sss);
+			GUI.Label(new Rect(getX(0.35f), getY(0.70f),  getX(0.40f), getY(0.10f)),"Your time="+lapTime.ToString("0.00")+bestText);
 			
 		}
 		
@@ -218,31 +218,31 @@ public class BoatGameLevelMenu : MonoBehaviour
 		
 		if(flag==0) { return; }
 		
-		string ss=string.Empty;
-		string rr=string.Empty;
+		string leftText=string.Empty;
+		string rightText=string.Empty;
 		
 		if(ctx.controlMode==1)
 		{
-			ss="Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
-			rr="Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+			leftText="Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+			rightText="Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
 		}
 		
 		if(ctx.controlMode==2)
 		{
-			ss="Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
-			rr="Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+			leftText="Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+			rightText="Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
 		}
 		
 		if(ctx.controlMode==3)
 		{
-			ss="Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
-			rr="Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+			leftText="Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+			rightText="Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
 		}
 		
 		if(ctx.controlMode==4)
 		{
-			ss="Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
-			rr="Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+			leftText="Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+			rightText="Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
 		}
 		
 		
@@ -251,14 +251,14 @@ public class BoatGameLevelMenu : MonoBehaviour
 			
 			if(ctx.controlModeBoat==5)
 			{
-				ss="Rudder Control Area\n\nSlide sideways controls steering";
-				rr="Throttle Control Area\n\nSlide Up/Down controls Throttle";
+				leftText="Rudder Control Area\n\nSlide sideways controls steering";
+				rightText="Throttle Control Area\n\nSlide Up/Down controls Throttle";
 			}
 			
 			if(ctx.controlModeBoat==6)
 			{
-				rr="Rudder Control Area\n\nSlide sideways controls steering";
-				ss="Throttle Control Area\n\nSlide Up/Down controls Throttle";
+				rightText="Rudder Control Area\n\nSlide sideways controls steering";
+				leftText="Throttle Control Area\n\nSlide Up/Down controls Throttle";
 			}
 			
 		}
@@ -283,8 +283,8 @@ public class BoatGameLevelMenu : MonoBehaviour
 			              "MOGA Controller Detected\n\nTip: Trim or control the throttle onscreen.")) { flag=0;}
 		}
 		
-		if(GUI.Button(new Rect(getX(0.01f), getY(0.39f),  getX(0.40f), getY(0.60f)), ss)) { flag=0;}
-		if(GUI.Button(new Rect(getX(0.59f), getY(0.39f),  getX(0.40f), getY(0.60f)), rr)) { flag=0;}
+		if(GUI.Button(new Rect(getX(0.01f), getY(0.39f),  getX(0.40f), getY(0.60f)), leftText)) { flag=0;}
+		if(GUI.Button(new Rect(getX(0.59f), getY(0.39f),  getX(0.40f), getY(0.60f)), rightText)) { flag=0;}
 		
 		
 	}
