@@ -70,7 +70,7 @@ public class ImportMenu : MonoBehaviour {
             return; // this happens when exiting the game
         }
 
-        ctx.addMan.Update(Time.deltaTime, (int)Context.LEVEL_PLAY, false); // update menu purchase status
+        ctx.addMan.Update(Time.deltaTime, Context.LEVEL_PLAY, false); // update menu purchase status
 
         if (Input.GetKeyDown(KeyCode.Escape)) {
             Debug.Log("esc to main");
@@ -141,26 +141,26 @@ public class ImportMenu : MonoBehaviour {
 			Application.OpenURL("http://simulator.example/models1.html");
 		}));
 
-		string text3 = "Import Models:";
+		string importTitle = "Import Models:";
 
-		string text4 = "Enter Model Import URL:";
-        GameObject g33 = ui.CreateText(0.05f, 0.65f, 0.9f, 0.1f, "text3", text3);
-		uim.goList.Add(g33);
-		GameObject g44 = ui.CreateInput(0.1f, 0.76f, 0.8f, 0.06f, null, null, null,
+		string urlPrompt = "Enter Model Import URL:";
+        GameObject titleObj = ui.CreateText(0.05f, 0.65f, 0.9f, 0.1f, "text3", importTitle);
+		uim.goList.Add(titleObj);
+		GameObject inputObj = ui.CreateInput(0.1f, 0.76f, 0.8f, 0.06f, null, null, null,
 			delegate(string s) {
 		});
 
-		InputField inf = g44.GetComponentInChildren<InputField>();
+		InputField inf = inputObj.GetComponentInChildren<InputField>();
 		inf.lineType = InputField.LineType.SingleLine;
 
-		Text[] inText1 = inf.gameObject.GetComponentsInChildren<Text>(); // Input Field contains placeholder:UnityEngine.UI.Text and Text child. The child is what is printed
-		if (inText1[0].name == "Placeholder") {
-			inText1[0].text = text4;
+		Text[] inputTexts = inf.gameObject.GetComponentsInChildren<Text>(); // Input Field contains placeholder:UnityEngine.UI.Text and Text child. The child is what is printed
+		if (inputTexts[0].name == "Placeholder") {
+			inputTexts[0].text = urlPrompt;
 		} else {
-			inText1[0].text = text4;
+			inputTexts[0].text = urlPrompt;
 		}
 
-		uim.goList.Add(g44);
+		uim.goList.Add(inputObj);
 
 		uim.goList.Add(ui.CreateButton(0.1f, 0.85f, 0.2f, 0.08f, null, "Back", delegate() {
 			Application.LoadLevel(Context.LEVEL_MENU);
@@ -248,10 +248,10 @@ public class ImportMenu : MonoBehaviour {
                 inText = String.Empty;
 				Debug.Log("clear intext");
 				inf.text = String.Empty;
-				if (inText1[0].name == "Placeholder") {
-					inText1[0].text = text4;
+				if (inputTexts[0].name == "Placeholder") {
+					inputTexts[0].text = urlPrompt;
 				} else {
-					inText1[0].text = inText;
+					inputTexts[0].text = inText;
 				}
 			}
 		}));
