@@ -89,7 +89,7 @@ public class MainMenu : MonoBehaviour
 
     void updateRecButton(UIMenu uim)
     {
-        GameObject goo = (GameObject)uim.goList[0];
+        GameObject goo = uim.goList[0];
 
         Button b = goo.transform.GetChild(0).gameObject.GetComponent<Button>();
         Text t = b.GetComponentInChildren<Text>();
@@ -172,7 +172,7 @@ public class MainMenu : MonoBehaviour
         transform.LookAt(pos);
         ctx.modelObject.transform.Rotate(Vector3.up * Time.deltaTime * ctx.rotSpeed);
 
-        if (exitFlag == true)
+        if (exitFlag)
         {
             Application.Quit();
         }

@@ -261,7 +261,7 @@ public class AddManager
 			Debug.Log("request inter loadCount="+loadCount);
 		}
 		
-		if(showInterstit==true)
+		if(showInterstit)
 		{
 			Debug.Log("-----------showInterstit=true  loadCount="+loadCount+" addFreq="+addFreq);
 			if(addFreq>0)
