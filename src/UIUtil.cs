@@ -26,7 +26,7 @@ public class UIUtil
     private readonly float cheight = 600.0f;
 
     private const int LayerUI = 5;
-	public float state = (float)1.0;
+	public float state = 1.0f;
 
 	public UIUtil()
 	{
@@ -158,10 +158,10 @@ public class UIUtil
 		rImage.sizeDelta = new Vector2(0, 0);
 		rImage.localScale = new Vector3(1f, 1f, 1f);
 
-		Text label2 = UnityEngine.Object.Instantiate(style.text_);
-		label2.gameObject.name = "Text"; 
-		label2.transform.SetParent(label.transform);
-		RectTransform rLabel = label2.GetComponent<RectTransform>();
+		Text labelText = UnityEngine.Object.Instantiate(style.text_);
+		labelText.gameObject.name = "Text"; 
+		labelText.transform.SetParent(label.transform);
+		RectTransform rLabel = labelText.GetComponent<RectTransform>();
 		rLabel.anchorMin = new Vector2(x, 1-h-y);
 		rLabel.anchorMax = new Vector2(x+w, 1-y);
 		rLabel.localPosition.Set(0, 0, 0);
@@ -171,10 +171,10 @@ public class UIUtil
 		rLabel.pivot = new Vector2(0.5f, 0.5f);
 		rLabel.anchoredPosition = new Vector2(0, 0);
 		rLabel.sizeDelta = new Vector2(0, 0);
-		label2.text = txt;
+		labelText.text = txt;
 
 		if(style.textColor != UIStyle.noColor) {
-			label2.color = style.textColor;
+			labelText.color = style.textColor;
 		}
 
 		return label;
@@ -204,9 +204,9 @@ public class UIUtil
 		}
 
 		GameObject myButton = new GameObject();
-		Button button3 = UnityEngine.Object.Instantiate(style.button_);
-		button3.transform.SetParent(myButton.transform);
-		button3.gameObject.name = "ButtonObject"; 
+		Button button = UnityEngine.Object.Instantiate(style.button_);
+		button.transform.SetParent(myButton.transform);
+		button.gameObject.name = "ButtonObject"; 
 		myButton.transform.parent = panel.transform;
 		if(name != null) {
 			myButton.name = name;
@@ -222,7 +222,7 @@ public class UIUtil
 		rback.localPosition.Set(0, 0, 0);
 		rback.localScale = new Vector3(1f, 1f, 1f);
 		
-		RectTransform r3 = button3.GetComponent<RectTransform>();
+		RectTransform r3 = button.GetComponent<RectTransform>();
 		r3.anchorMin = new Vector2(x, 1-h-y);
 		r3.anchorMax = new Vector2(x+w, 1-y);
 		r3.localPosition.Set(0, 0, 0);
@@ -230,8 +230,8 @@ public class UIUtil
 		r3.localScale = new Vector3(1f, 1f, 1f);
 		r3.localPosition.Set(0, 0, 0);
 		
-		button3.onClick.AddListener(eventListner);
-		Text label = button3.GetComponentInChildren<UnityEngine.UI.Text>();
+		button.onClick.AddListener(eventListner);
+		Text label = button.GetComponentInChildren<UnityEngine.UI.Text>();
 		label.text = txt;
 		r3.pivot = new Vector2(0.5f, 0.5f);
 		r3.anchoredPosition = new Vector2(0, 0);
@@ -241,7 +241,7 @@ public class UIUtil
 			label.color = style.buttonTextColor;
 		}
 		if(style.buttonImageColor != UIStyle.noColor) {
-			button3.image.color = style.buttonImageColor;
+			button.image.color = style.buttonImageColor;
 		}
 
 		return myButton;
