@@ -143,9 +143,9 @@ public class LevelMenu : MonoBehaviour
 		else
 		{
 			mode = 5;
-			if (ctx.gType == 1)
+			if (ctx.gType == Context.G_BALPOP1)
 				mode = 7;
-			if (ctx.gType == 2)
+			if (ctx.gType == Context.G_BALPOP2)
 				mode = 8;
 		}
 
