@@ -2,22 +2,22 @@ namespace com.evnero.loaders.ac3d
 {
 	public class AC3DHeader
 	{
-		private string filetype_Renamed;
+		private string _filetype;
 
-		private int version_Renamed;
+		private int _version;
 
 
 		public AC3DHeader(string filetype, int version)
 		{
-			this.filetype_Renamed = filetype;
-			this.version_Renamed = version;
+			this._filetype = filetype;
+			this._version = version;
 		}
 
 		public virtual string filetype
 		{
 			get
 			{
-				return filetype_Renamed;
+				return _filetype;
 			}
 		}
 
@@ -25,7 +25,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return version_Renamed;
+				return _version;
 			}
 		}
 	}

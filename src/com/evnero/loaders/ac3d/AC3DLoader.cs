@@ -14,7 +14,7 @@ namespace com.evnero.loaders.ac3d
     {
         public static string startPath = "Assets";
         private string modelName = "model";
-        private static float scale_Renamed = 1f;
+        private static float _scale = 1f;
 
         public static bool assetFlag;
         public bool preloadTextures = true;
@@ -219,11 +219,11 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return scale_Renamed;
+                return _scale;
             }
             set
             {
-                scale_Renamed = value;
+                _scale = value;
             }
         }
 

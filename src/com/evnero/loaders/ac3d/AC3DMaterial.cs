@@ -4,33 +4,33 @@ namespace com.evnero.loaders.ac3d
 
 	public class AC3DMaterial
 	{
-		private int index_Renamed;
+		private int _index;
 
 		private string name;
-		private Color colour_Renamed;
+		private Color _colour;
 		private Color amb;
 		private Color emis;
 		private Color spec;
-		private float shininess_Renamed;
-		private float translucency_Renamed;
+		private float _shininess;
+		private float _translucency;
 
 		public AC3DMaterial(int index, string name, Color colour, Color ambient, Color emissive, Color specular, float shininess, float translucency)
 		{
-			index_Renamed = index;
+			_index = index;
 			this.name = name;
-			colour_Renamed = new Color(colour.r, colour.g, colour.b, 1 - translucency);
+			_colour = new Color(colour.r, colour.g, colour.b, 1 - translucency);
 			amb = new Color(ambient.r, ambient.g, ambient.b);
 			emis = new Color(emissive.r, emissive.g, emissive.b);
 			spec = new Color(specular.r, specular.g,specular.b);
-			this.shininess_Renamed = shininess;
-			this.translucency_Renamed = translucency;
+			this._shininess = shininess;
+			this._translucency = translucency;
 		}
 
 		public virtual int index
 		{
 			get
 			{
-				return index_Renamed;
+				return _index;
 			}
 		}
 
@@ -38,11 +38,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return colour_Renamed;
+				return _colour;
 			}
 			set
 			{
-				this.colour_Renamed = value;
+				this._colour = value;
 			}
 		}
 
@@ -74,7 +74,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return shininess_Renamed;
+				return _shininess;
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return translucency_Renamed;
+				return _translucency;
 			}
 		}
 	}

@@ -14,9 +14,9 @@ namespace com.evnero.loaders.ac3d
 		public static bool convertLeftHanded = true;
 
 		private string texturePath;
-		private string modelName_Renamed;
-		private AC3DHeader header_Renamed;
-		private AC3DObject worldObject_Renamed;
+		private string _modelName;
+		private AC3DHeader _header;
+		private AC3DObject _worldObject;
 		private List<AC3DMaterial> materials = new List<AC3DMaterial>();
 
 		public AC3DModel(string texturePath)
@@ -28,11 +28,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return modelName_Renamed;
+				return _modelName;
 			}
 			set
 			{
-				modelName_Renamed = value;
+				_modelName = value;
 			}
 		}
 
@@ -40,11 +40,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return header_Renamed;
+				return _header;
 			}
 			set
 			{
-				header_Renamed = value;
+				_header = value;
 			}
 		}
 
@@ -52,11 +52,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return worldObject_Renamed;
+				return _worldObject;
 			}
 			set
 			{
-				worldObject_Renamed = value;
+				_worldObject = value;
 			}
 		}
 
@@ -71,10 +71,10 @@ namespace com.evnero.loaders.ac3d
 		/// </summary>
 		public GameObject createGameObject()
 		{
-			GameObject root = new GameObject(modelName_Renamed);
-			if (worldObject_Renamed != null)
+			GameObject root = new GameObject(_modelName);
+			if (_worldObject != null)
 			{
-				worldObject_Renamed.build(root, materials);
+				_worldObject.build(root, materials);
 			}
 			return root;
 		}

@@ -12,8 +12,8 @@ namespace com.evnero.loaders.ac3d
 	/// </summary>
 	public class AC3DObject
 	{
-		private int type_Renamed;
-		private string name_Renamed;
+		private int _type;
+		private string _name;
 		private string texture;
 		private string texturePath;
 		private float[] rotation;
@@ -23,13 +23,13 @@ namespace com.evnero.loaders.ac3d
 		private float crease;
 		private List<AC3DSurface> surfaces = new List<AC3DSurface>();
 		private List<AC3DObject> kids = new List<AC3DObject>();
-		private AC3DObject parent_Renamed;
+		private AC3DObject _parent;
 		private Texture2D textureImage;
 
 		public AC3DObject(int type, string name, string texture, string texturePath, float[] rotation, float[] location, float[][] vertices, float texrepX, float texrepY, float texoffX, float texoffY, float crease)
 		{
-			type_Renamed = type;
-			name_Renamed = name;
+			_type = type;
+			_name = name;
 			this.texture = texture;
 			this.texturePath = texturePath;
 			this.rotation = rotation;
@@ -46,7 +46,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return type_Renamed;
+				return _type;
 			}
 		}
 
@@ -54,7 +54,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return name_Renamed;
+				return _name;
 			}
 		}
 
@@ -62,11 +62,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return parent_Renamed;
+				return _parent;
 			}
 			set
 			{
-				parent_Renamed = value;
+				_parent = value;
 			}
 		}
 
@@ -188,7 +188,7 @@ namespace com.evnero.loaders.ac3d
 				}
 			}
 			Mesh mesh = new Mesh();
-			mesh.name = name_Renamed;
+			mesh.name = _name;
 			mesh.vertices = meshVertices.ToArray();
 			mesh.uv = uv.ToArray();
 			mesh.subMeshCount = triangles.Count;

@@ -4,10 +4,10 @@ namespace com.evnero.loaders.ac3d
 	{
 		private int type;
 		private bool fill;
-		private bool line_Renamed;
-		private int material_Renamed;
-		private int[] surfVerts_Renamed;
-		private float[][] textCoords_Renamed;
+		private bool _line;
+		private int _material;
+		private int[] _surfVerts;
+		private float[][] _textCoords;
 
 		/// <param name="type"> the surface type: 0 polygon, 1 closed line, 2 line </param>
 		/// <param name="material"> the index of the model's material </param>
@@ -17,17 +17,17 @@ namespace com.evnero.loaders.ac3d
 		{
 			this.type = type;
 			this.fill = fill;
-			line_Renamed = line;
-			material_Renamed = material;
-			surfVerts_Renamed = surfVerts;
-			textCoords_Renamed = textCoords;
+			_line = line;
+			_material = material;
+			_surfVerts = surfVerts;
+			_textCoords = textCoords;
 		}
 
 		public virtual bool line
 		{
 			get
 			{
-				return line_Renamed;
+				return _line;
 			}
 		}
 
@@ -35,7 +35,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return material_Renamed;
+				return _material;
 			}
 		}
 
@@ -43,7 +43,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return surfVerts_Renamed.Length;
+				return _surfVerts.Length;
 			}
 		}
 
@@ -51,11 +51,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return surfVerts_Renamed;
+				return _surfVerts;
 			}
 			set
 			{
-				surfVerts_Renamed = value;
+				_surfVerts = value;
 			}
 		}
 
@@ -63,11 +63,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return textCoords_Renamed;
+				return _textCoords;
 			}
 			set
 			{
-				textCoords_Renamed = value;
+				_textCoords = value;
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return new AC3DSurface(type, fill, line_Renamed, material_Renamed, surfVerts_Renamed, textCoords_Renamed);
+				return new AC3DSurface(type, fill, _line, _material, _surfVerts, _textCoords);
 			}
 		}
 	}
