@@ -476,11 +476,11 @@ namespace com.evnero.loaders.ac3d
 
         public virtual AC3DSurface loadSurface(StreamReader reader)
         {
-            int material;
+            int surfType;
             int flags;
             bool fill;
             bool isLine;
-            int surfNumVerts = -1;
+            int material = -1;
             int[] surfVerts;
             float[][] textCoords;
             string token;
@@ -491,9 +491,9 @@ namespace com.evnero.loaders.ac3d
             tokens.nextToken();
             flags = System.Convert.ToInt32(tokens.nextToken().Substring(2), 16);
 
-            material = flags & 0xf;
+            surfType = flags & 0xf;
             fill = ((flags >> 5) & 1) == 1;
-            isLine = material != 0; // the low four bits are the type: 0 polygon, 1 closed line, 2 line; 0x10 is shading
+            isLine = surfType != 0; // the low four bits are the type: 0 polygon, 1 closed line, 2 line; 0x10 is shading
 
             data = reader.ReadLine();
             tokens = new StringTokenizer(data, " ");
@@ -501,7 +501,7 @@ namespace com.evnero.loaders.ac3d
             token = tokens.nextToken();
             if (token.Equals("mat"))
             {
-                surfNumVerts = System.Convert.ToInt32(tokens.nextToken());
+                material = System.Convert.ToInt32(tokens.nextToken());
                 data = reader.ReadLine();
                 tokens = new StringTokenizer(data, " ");
                 // reads next line
@@ -529,7 +529,7 @@ namespace com.evnero.loaders.ac3d
             surfVerts = surfVertList.ToArray();
             textCoords = textCoordList.ToArray();
 
-            return new AC3DSurface(material, fill, isLine, surfNumVerts, surfVerts, textCoords);
+            return new AC3DSurface(surfType, fill, isLine, material, surfVerts, textCoords);
         }
     }
 
