@@ -10,7 +10,7 @@ using UnityEngine.Networking;
 
 public class Context : MonoBehaviour
 {
-    public static bool boolTest1 = false;
+    public static bool showAllItems = false;
     public string platformName = "Android";
 
     private UIUtil ui;
@@ -2519,7 +2519,7 @@ public class Context : MonoBehaviour
 
     public void getProperLandscape()
     {
-        if (boolTest1)
+        if (showAllItems)
             return;
 
         GameItem gi = ctx.getModelGameItem(ctx.curModel);
@@ -2549,7 +2549,7 @@ public class Context : MonoBehaviour
 
     public void getProperModel()
     {
-        if (boolTest1)
+        if (showAllItems)
             return;
 
         int mt = 1;
@@ -2595,7 +2595,7 @@ public class Context : MonoBehaviour
         if (gItems[i].showState != 1)
             return false;
 
-        if (boolTest1)
+        if (showAllItems)
             return true;
 
         if (type == 0 && gItems[i].mType != modelType)

@@ -302,12 +302,12 @@ using System;
 
                 // The flag is raised only on the landscape screen, and only while the context
                 // reports a model transition state above 0.
-                if (ctx.modelTransState > 0) Context.boolTest1 = true;
-                else Context.boolTest1 = false;
+                if (ctx.modelTransState > 0) Context.showAllItems = true;
+                else Context.showAllItems = false;
             }
             else
             {
-                Context.boolTest1 = false;
+                Context.showAllItems = false;
             }
 
             // process possible gl fatal error through return key
