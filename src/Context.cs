@@ -3987,8 +3987,7 @@ public class Context : MonoBehaviour
                 {
                     if (sa[0] == "modelType")
                     {
-                        float fff = (float)double.Parse(sa[1]);
-                        return fff;
+                        return (float)double.Parse(sa[1]);
                     }
                 }
             }
@@ -4310,7 +4309,7 @@ public class Context : MonoBehaviour
                 modelStartPos1,
                 modelStartRot1);
 
-            mctx = ((GameObject) ctx.model).gameObject.GetComponent<ModelContext>();
+            mctx = ctx.model.gameObject.GetComponent<ModelContext>();
 
             if (mctx != null)
                 mctx.setMType(mType);
@@ -4340,7 +4339,7 @@ public class Context : MonoBehaviour
 
             if (ctx.mType == M_BOAT)
             {
-                ((GameObject) ctx.model).AddComponent<WaterBlastNew>();
+                ctx.model.AddComponent<WaterBlastNew>();
                 Debug.Log("--------------Added Water Blast New");
             }
         }

@@ -226,7 +226,7 @@ Z=-Z;
         //sz++ 以下でのみsz==MashSphereが作れるように調整してある
         float ave=0.33f*(sz0.x + sz0.y +sz0.z)*0.1f;
         if(Math.Abs(sz0.x - sz0.y)<ave && Math.Abs(sz0.x - sz0.z)<ave && Math.Abs(sz0.y - sz0.z)<ave && m.vertexCount>50){
-          SphereCollider im=(SphereCollider)t.gameObject.AddComponent<SphereCollider>();
+          SphereCollider im=t.gameObject.AddComponent<SphereCollider>();
           return 0;
         }
 
@@ -344,7 +344,7 @@ Z=-Z;
         sz0=m.bounds.size;
         float ave1=0.33f*(sz0.x + sz0.y +sz0.z)*0.1f;
         if(Math.Abs(sz0.x - sz0.y)<ave1 && Math.Abs(sz0.x - sz0.z)<ave1 && Math.Abs(sz0.y - sz0.z)<ave1){ //円柱でも当りつく
-          SphereCollider im=(SphereCollider)t.gameObject.AddComponent<SphereCollider>();
+          SphereCollider im=t.gameObject.AddComponent<SphereCollider>();
           im.radius=im.radius*0.8f;
           return 0;
         }

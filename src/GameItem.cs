@@ -264,7 +264,7 @@ public class GameItem
 	}
 	
 	public string getParamVal(string key, int ind) {
-        return getParamVal((string)null, key, ind);
+        return getParamVal(null, key, ind);
 	}
 	
 	private void textureHandler(WWW download, float dflag, string fileName) {

@@ -46,7 +46,7 @@ private float hY=-9999;
 	
 	
 	
-	float oneDeg = (float)(Mathf.PI / 180);
+	float oneDeg = Mathf.PI / 180;
 	
 	int i;
 	
