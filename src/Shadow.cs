@@ -83,7 +83,7 @@ public class Shadow : MonoBehaviour
                 }
 
                 // specific water layer checking
-                if (hit.collider.gameObject.layer == 15)
+                if (hit.collider.gameObject.layer == Context.LAYER_WATER_COLLIDER)
                 {
                     ctx.overWater = true;
                 }
