@@ -180,7 +180,7 @@ Z=-Z;
         pos.m33 = 1;
         v3 = pos.GetColumn(3);
         Quaternion q;
-        q=Quaternion.LookRotation(pos.GetColumn(2),pos.GetColumn(1)); // QuaternionFromMatrix loses the half turns
+        q=Wind.QuaternionFromMatrix(pos); // CreateCollider's own QuaternionFromMatrix loses the half turns
         Matrix4x4 invIM=pos.inverse;
 
         Vector3[] _vertices = m.vertices;//BAD実装ﾘｽﾄ
@@ -327,7 +327,7 @@ Z=-Z;
         pos.m33 = 1;
         v3 = pos.GetColumn(3);
         Quaternion q;
-        q=Quaternion.LookRotation(pos.GetColumn(2),pos.GetColumn(1)); // QuaternionFromMatrix loses the half turns
+        q=Wind.QuaternionFromMatrix(pos); // CreateCollider's own QuaternionFromMatrix loses the half turns
 
         Matrix4x4 invIM=pos.inverse;
         Vector3[] _vertices = m.vertices;//BAD実装ﾘｽﾄ
